@@ -1,0 +1,40 @@
+using System;
+using System.Net.Http;
+using System.Threading.Tasks;
+using PCLStorage;
+
+namespace Lorvolia.SD.PCL.Utils.Web
+{
+    public static class FileDownloadHelper
+    {
+        #region Public Methods
+
+        /// <summary>
+        /// Fetches the URL as text and writes it into the given file. Any failure, whether network,
+        /// HTTP read or write, is swallowed. The same file is returned either way, so callers
+        /// cannot tell success from failure.
+        /// </summary>
+        public static async Task<IFile> DownloadFile(string url, IFile file)
+        {
+            try
+            {
+                using (var client = new HttpClient())
+                {
+                    var response = await client.GetAsync(url);
+
+                    // The HTTP status is not checked, so an error page body is written like real
+                    // content. Content is read as a string, so binary data is not preserved.
+                    await file.WriteAllTextAsync(await response.Content.ReadAsStringAsync());
+                }
+            }
+            catch (Exception)
+            {
+                
+            }
+
+            return file;
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,18 @@
+using System.Collections.Generic;
+
+namespace Descubra.Data.Domain
+{
+    public class Menu
+    {
+        /// <summary>
+        /// Unset until assigned, so the getter returns null for a new Menu.
+        /// </summary>
+        private IList<MenuItem> _menuItems;
+        public IList<MenuItem> MenuItems
+        {
+            get { return _menuItems; }
+            set { _menuItems = value; }
+        }
+
+    }
+}
