@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Lorvolia.SD.PCL.Utils.Extensions;
-using Lorvolia.SD.PCL.Utils.Validation;
 using Lorvolia.SD.PCL.Utils.Web;
 using Lorvolia.SD.Win8.Data.Enums;
 using Lorvolia.SD.Win8.Interfaces;

@@ -141,7 +141,7 @@ namespace Lorvolia.SD.PCL.Utils.Web
                         {
                             string encondingXML = GetXmlEncondingFromStream(memStream);
                             StreamReader streamReader = new StreamReader(memStream, System.Text.Encoding.GetEncoding(encondingXML));
-                            string contentAsUTF8 = EncodingHelper.ConvertToUTF8(contentAS, encondingXML);
+                            string contentAsUTF8 = EncodingHelper.ConvertToUTF8(streamReader.ReadToEnd(), encondingXML);
                             return XDocument.Parse(contentAsUTF8);
                         }
                     }, new object[] { stream, contentAsString });
@@ -166,7 +166,7 @@ namespace Lorvolia.SD.PCL.Utils.Web
                     {
                         string encondingXML = GetXmlEncondingFromStream(memStream);
                         StreamReader streamReader = new StreamReader(memStream, System.Text.Encoding.GetEncoding(encondingXML));
-                        string contentAsUTF8 = EncodingHelper.ConvertToUTF8(contentAS, encondingXML);
+                        string contentAsUTF8 = EncodingHelper.ConvertToUTF8(streamReader.ReadToEnd(), encondingXML);
                         return XDocument.Parse(contentAsUTF8);
                     }
                 }, new object[] { stream, contentAsString }, cancellationToken);

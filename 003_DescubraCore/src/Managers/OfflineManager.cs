@@ -10,6 +10,8 @@ using Lorvolia.SD.PCL.Core.Management;
 
 namespace Descubra.Core.Managers
 {
+    using Data = Descubra.Data;
+
     /// <summary>
     /// Singleton that keeps the offline copy of the guide: it downloads everything into a new
     /// folder, switches to it, and exposes progress for binding.
@@ -209,7 +211,7 @@ namespace Descubra.Core.Managers
             var menu = await ContentService.GetMenuAsync("pt");
             // Each file is named after the ContentService method and its arguments, joined with
             // "_". Readers using GetObjectAsync must build exactly the same string.
-            await UpdateObjectAsync(menu, "GetMenuAsync", updateFolder);          
+            await UpdateObjectAsync(menu, "GetMenuAsync_pt", updateFolder);          
             
             var socialNetworks = await ContentService.GetSocialNetworksAsync();
             await UpdateObjectAsync(socialNetworks, "GetSocialNetworksAsync", updateFolder);
@@ -230,6 +232,7 @@ namespace Descubra.Core.Managers
             // Until this write, the previous folder stays current.
             await offlineNewDatesFile.WriteAllTextAsync(updateFolderName);
             OfflineFolder = updateFolder;
+            Filenames = null;
             #region Delete old downloads
 
             IList<IFolder> folders = await FileSystem.Current.LocalStorage.GetFoldersAsync();
@@ -565,7 +568,7 @@ namespace Descubra.Core.Managers
         }
 
         /// <summary>
-        /// Only image nodes directly under a ChildSegment or Collection node are collected, and
+        /// Only image nodes directly under a Paragraph or Title node are collected, and
         /// deeper nesting is not walked. An image node's Value is expected to be a JObject with a
         /// "Source" entry.
         /// </summary>
@@ -575,8 +578,8 @@ namespace Descubra.Core.Managers
             {
                 foreach (var node in richTextNodes)
                 {
-                    if (node.NodeType == Data.Domain.RichTextNodeType.ChildSegment ||
-                        node.NodeType == Data.Domain.RichTextNodeType.Collection)
+                    if (node.NodeType == Data.Domain.RichTextNodeType.Paragraph ||
+                        node.NodeType == Data.Domain.RichTextNodeType.Title)
                     {
                         foreach (var child in node.Children)
                         {

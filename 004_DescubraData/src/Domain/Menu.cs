@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using MenuItem = Descubra.Data.Domain.MenuItemServiceModel;
 
 namespace Descubra.Data.Domain
 {

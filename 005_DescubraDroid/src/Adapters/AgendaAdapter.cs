@@ -1,7 +1,6 @@
 using Android.App;
 using Android.Widget;
 using Descubra.Core;
-using Descubra.Core.Entities;
 using Descubra.Core.Helpers;
 using Descubra.Core.Managers;
 using Descubra.Droid.Utils;

@@ -8,13 +8,11 @@ using Android.Views;
 using Android.Widget;
 using Descubra.Core.Data;
 using Descubra.Data.Domain;
-using Descubra.Data.Domain.Values;
 using Descubra.Droid.Adapters;
 using Descubra.Droid.Managers;
 using Descubra.Droid.Model;
 using Descubra.Droid.UserControls;
 using Descubra.Droid.Utils;
-using Descubra.Droid.Utils.Converters;
 using Lorvolia.SD.PCL.Core.Management;
 using Lorvolia.SD.Win8.Data.Enums;
 using Square.Picasso;
@@ -181,7 +179,7 @@ namespace Descubra.Droid.Fragments
         {
             ActionBarManager.Instance.SetVisible(Resource.Id.imgBackButton, true);
             ActionBarManager.Instance.SetVisible(Resource.Id.imgMenu, false);
-            ActionBarManager.Instance.SetVisible(Resource.Id.imgShareButton, false);
+            ActionBarManager.Instance.SetVisible(Resource.Id.share, false);
             // Back navigation reruns this and restores the URL another screen may have replaced;
             // _activityDetail must already be loaded.
             ActionBarManager.SHARE_URL = _activityDetail.ShareUrl;

@@ -124,7 +124,7 @@ namespace Descubra.Droid.Fragments
         {
             ActionBarManager.Instance.SetVisible(Resource.Id.imgBackButton, false);
             ActionBarManager.Instance.SetVisible(Resource.Id.imgMenu, false);
-            ActionBarManager.Instance.SetVisible(Resource.Id.imgShareButton, false);
+            ActionBarManager.Instance.SetVisible(Resource.Id.share, false);
         }
 
         public override void OnBackNavigation()

@@ -93,7 +93,7 @@ namespace Descubra.Droid.Fragments
 
 		private void SetupToolbar() {
 			ActionBarManager.Instance.SetVisible (Resource.Id.menu_idea, false);
-			ActionBarManager.Instance.SetVisible (Resource.Id.menu_agenda, true);
+			ActionBarManager.Instance.SetVisible (Resource.Id.button_agenda, true);
 			ActionBarManager.Instance.SetVisible (Resource.Id.menu_favorite, false);
 		}
 

@@ -88,9 +88,9 @@ namespace Descubra.Droid.Fragments
 		/// </summary>
 		void SetupToolbar()
 		{
-			ActionBarManager.Instance.SetVisible(Resource.Id.btnShare, true);
-			ActionBarManager.Instance.SetVisible(Resource.Id.btnCalendar, false);
-			ActionBarManager.Instance.SetVisible(Resource.Id.btnFilter, false);
+			ActionBarManager.Instance.SetVisible(Resource.Id.share, true);
+			ActionBarManager.Instance.SetVisible(Resource.Id.button_agenda, false);
+			ActionBarManager.Instance.SetVisible(Resource.Id.button_filters_map, false);
 			ActionBarManager.SHARE_URL = County.ShareUrl;
 		}
 

@@ -90,7 +90,7 @@ namespace Descubra.Droid.Fragments
         void SetupToolbar()
         {
             ActionBarManager.Instance.SetVisible(Resource.Id.speakButton, false );
-            ActionBarManager.Instance.SetVisible(Resource.Id.shareButton, false );
+            ActionBarManager.Instance.SetVisible(Resource.Id.share, false );
             ActionBarManager.Instance.SetVisible(Resource.Id.partNotificationButton, false );
         }
 

@@ -4,7 +4,6 @@ using Android.Views;
 using Android.Widget;
 using Descubra.Core.Data;
 using Descubra.Data.Domain;
-using Descubra.Data.Domain.Values;
 using Descubra.Droid.Adapters;
 using Descubra.Droid.Managers;
 using Descubra.Droid.UserControls;

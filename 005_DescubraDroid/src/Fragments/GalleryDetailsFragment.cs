@@ -207,7 +207,7 @@ namespace Descubra.Droid.Fragments
 
 		private void SetupToolbar() {
 			ActionBarManager.Instance.SetVisible (Resource.Id.menu_idea, true);
-			ActionBarManager.Instance.SetVisible (Resource.Id.menu_agenda, false);
+			ActionBarManager.Instance.SetVisible (Resource.Id.button_agenda, false);
 			ActionBarManager.Instance.SetVisible (Resource.Id.menu_favorite, false);
 			ActionBarManager.SHARE_URL = this._galleryImageDetail.ShareUrl;
 		}

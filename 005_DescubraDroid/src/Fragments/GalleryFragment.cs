@@ -154,7 +154,7 @@ namespace Descubra.Droid.Fragments
 
 		private void SetupToolbar() {
 			ActionBarManager.Instance.SetVisible (Resource.Id.menu_idea, false);
-			ActionBarManager.Instance.SetVisible (Resource.Id.menu_agenda, false);
+			ActionBarManager.Instance.SetVisible (Resource.Id.button_agenda, false);
 			ActionBarManager.Instance.SetVisible (Resource.Id.menu_favorite, false);
 		}
 

@@ -119,7 +119,7 @@ namespace Descubra.Droid.Fragments
             // pressed.
             switch (Highlight.HighlightType)
             {
-                case Data.Domain.HighlightType.Event:
+                case Data.Domain.HighlightType.EventHighlight:
                     ScreenManager.Instance.ChangeScreen(new ChangeScreenEventArgs()
                     {
                         Screen = "SCREEN_AGENDA_DETAILS",
@@ -128,7 +128,7 @@ namespace Descubra.Droid.Fragments
                 
                     break;
 
-                case Data.Domain.HighlightType.Gallery:
+                case Data.Domain.HighlightType.ImageHighlight:
                     ScreenManager.Instance.ChangeScreen(new ChangeScreenEventArgs()
                     {
                         Screen = "SCREEN_GALLERY_DETAILS",

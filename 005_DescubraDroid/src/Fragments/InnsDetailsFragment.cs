@@ -50,7 +50,7 @@ namespace Descubra.Droid.Fragments
             // InnDetail stays null until this await completes, so the button handlers and
             // SetupToolbar only run after it is loaded; the view may already be gone when the
             // await resumes.
-            InnDetail = await dataManager.GetInnAsync(_parisheId, _innId, SettingsManager.Language, DataSourcePolicy.LocalFirstThenOnline);
+            InnDetail = await dataManager.GetInnAsync(_parisheId, _innId, SettingsManager.Language, DataSourcePolicy.LocalOrRemote);
 
             SetupToolbar();
             

@@ -10,7 +10,6 @@ using Descubra.Data;
 using Descubra.Data.Domain;
 using Descubra.Droid.Managers;
 using Descubra.Droid.Utils;
-using Descubra.Droid.Views;
 using PCLStorage;
 using Square.Picasso;
 using System;
@@ -18,6 +17,7 @@ using System.Linq;
 
 namespace Descubra.Droid.Fragments
 {
+    using Constants = Descubra.Data.Constants;
     /// <summary>
     /// Lets the user pick the app language and, on a real change, reloads language-dependent menu
     /// data.

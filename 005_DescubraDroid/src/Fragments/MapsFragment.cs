@@ -336,7 +336,7 @@ namespace Descubra.Droid.Fragments
                     var landmark = _landmarks[i];
                     switch (landmark.LandmarkType)
                     {
-						case LandmarkType.InterestPoint:
+						case LandmarkType.Point:
 							ScreenManager.Instance.ChangeScreen(new ChangeScreenEventArgs { Screen = "SCREEN_INTERESTPOINT", InterestPointId = landmark.Id });
 							break;
                         case LandmarkType.Eatery:
@@ -405,7 +405,7 @@ namespace Descubra.Droid.Fragments
         {
             ActionBarManager.Instance.SetVisible(Resource.Id.action_search, false);
             ActionBarManager.Instance.SetVisible(Resource.Id.action_map, false);
-            ActionBarManager.Instance.SetVisible(Resource.Id.action_filters, true);
+            ActionBarManager.Instance.SetVisible(Resource.Id.button_filters_map, true);
         }
 
         public override void OnBackNavigation()

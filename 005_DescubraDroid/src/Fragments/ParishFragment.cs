@@ -52,7 +52,7 @@ namespace Descubra.Droid.Fragments
         private void SetupToolbar()
         {
             ActionBarManager.Instance.SetVisible(Resource.Id.speakButton, true );
-            ActionBarManager.Instance.SetVisible(Resource.Id.shareButton, false );
+            ActionBarManager.Instance.SetVisible(Resource.Id.share, false );
             ActionBarManager.Instance.SetVisible(Resource.Id.partNotificationButton, false );
             ActionBarManager.SHARE_URL = this.Parish.ShareUrl;
         }

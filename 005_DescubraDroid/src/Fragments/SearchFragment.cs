@@ -101,14 +101,14 @@ namespace Descubra.Droid.Fragments
 			// screen unchanged.
 			switch (position.NodeType)
 			{
-				case NodeType.InterestPoint:
+				case NodeType.Map:
 					ScreenManager.Instance.ChangeScreen(new ChangeScreenEventArgs
 					{
 						Screen = "SCREEN_INTERESTPOINT",
 						InterestPointId = position.Id
 					});
 					break;
-				case NodeType.History:
+				case NodeType.County:
 					ScreenManager.Instance.ChangeScreen(new ChangeScreenEventArgs
 					{
 						Screen = "SCREEN_HISTORY"
@@ -137,21 +137,21 @@ namespace Descubra.Droid.Fragments
                 		ParisheId = 0
 					});
 					break;
-				case NodeType.Event:
+				case NodeType.AgendaEvent:
 					ScreenManager.Instance.ChangeScreen(new ChangeScreenEventArgs
 					{
 						Screen = "SCREEN_AGENDA_DETAILS" ,
 						AgendaEventId = position.Id
 					});
 					break;
-				case NodeType.Image:
+				case NodeType.GalleryImage:
 					ScreenManager.Instance.ChangeScreen(new ChangeScreenEventArgs
 					{
 						Screen = "SCREEN_GALLERY_DETAILS",
 						ImageId = position.Id
 					});
 					break;
-				case NodeType.Information:
+				case NodeType.Informations:
 					ScreenManager.Instance.ChangeScreen(new ChangeScreenEventArgs
 					{
 						Screen = "SCREEN_INFORMATION"
@@ -190,7 +190,7 @@ namespace Descubra.Droid.Fragments
 		{
 			ActionBarManager.Instance.SetVisible(Resource.Id.action_search, false);
 			ActionBarManager.Instance.SetVisible(Resource.Id.action_map, false);
-			ActionBarManager.Instance.SetVisible(Resource.Id.action_filters, false);
+			ActionBarManager.Instance.SetVisible(Resource.Id.button_filters_map, false);
 		}
 
 		/// <summary>

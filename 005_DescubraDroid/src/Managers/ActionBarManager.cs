@@ -1,5 +1,4 @@
 using Android.Support.V7.Widget;
-using Descubra.Data.Managers;
 
 namespace Descubra.Droid.Managers
 {
@@ -55,7 +54,7 @@ namespace Descubra.Droid.Managers
         /// </summary>
         public void SetVisible(int ResourceId, bool visible = true)
         {
-            toolbar.Menu.FindItem(ResourceId).SetVisible(visible);
+            toolbar.Menu.FindItem(ResourceId)?.SetVisible(visible);
         }
 
         public void ClearRightActionBar()

@@ -13,7 +13,6 @@ using System.Collections.Generic;
 using Descubra.Core.Managers;
 using Descubra.Droid.Adapters;
 using Descubra.Droid.Utils;
-using Descubra.Core.Utils;
 using Descubra.Data;
 
 namespace Descubra.Droid.Managers
@@ -176,7 +175,7 @@ namespace Descubra.Droid.Managers
                     {
                         switch (dynamicMenuItem.Type)
                         {
-                            case MenuItemType.Shoppings: 
+                            case MenuItemType.Shopping: 
                                 MenuItems.Add(new MenuItem
                                 {
                                     Title = _resources.GetString(Resource.String.menu_shoppings),
@@ -470,7 +469,7 @@ namespace Descubra.Droid.Managers
                 }
             };
 
-            if (Constants.SUPPORTED_LANGUAGES.Count > 1)
+            if (Descubra.Data.Constants.SUPPORTED_LANGUAGES.Count > 1)
             {
                 settingsMenu.Add(new MenuItem
                 {

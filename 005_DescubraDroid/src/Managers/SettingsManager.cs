@@ -76,7 +76,7 @@ namespace Descubra.Droid.Managers
             {
                 // Picks the first supported key that contains the device language code, e.g. "pt"
                 // matches "pt-PT". With no match, Key is null.
-                var locale = Constants.SUPPORTED_LANGUAGES.FirstOrDefault(x => x.Key.ToUpper().Contains(deviceLocaleLanguage.ToUpper()));
+                var locale = Descubra.Data.Constants.SUPPORTED_LANGUAGES.FirstOrDefault(x => x.Key.ToUpper().Contains(deviceLocaleLanguage.ToUpper()));
 
                 if (locale.Key != null)
                 {

@@ -43,7 +43,7 @@ namespace Descubra.Droid.UserControls
 
                 foreach (RichTextNode richTextNode in richTextNodes)
                 {
-                    if (richTextNode.NodeType == RichTextNodeType.Heading || richTextNode.NodeType == RichTextNodeType.Paragraph)
+                    if (richTextNode.NodeType == RichTextNodeType.Title || richTextNode.NodeType == RichTextNodeType.Paragraph)
                     {
                         foreach (RichTextNode richTextNodeInner in richTextNode.Children)
                         {
@@ -60,7 +60,7 @@ namespace Descubra.Droid.UserControls
                             if (richTextNodeInner.NodeType == RichTextNodeType.Text)
                             {
                                 text.Text = richTextNodeInner.Value as string;
-                                if (richTextNode.NodeType == RichTextNodeType.Heading)
+                                if (richTextNode.NodeType == RichTextNodeType.Title)
                                 {
                                     text.SetTypeface(null, TypefaceStyle.Bold);
                                 }
@@ -102,7 +102,7 @@ namespace Descubra.Droid.UserControls
                                     viewGroup.AddView(imageView);
                                 }
                             }
-                            else if (richTextNodeInner.NodeType == RichTextNodeType.Video)
+                            else if (richTextNodeInner.NodeType == RichTextNodeType.Embedded)
                             {
                                 View rootWebView = ((LayoutInflater)context.GetSystemService(Context.LayoutInflaterService)).Inflate(Resource.Layout.UserControl_VideoEnabledWebView, null);
                                 var webChromeClient = new VideoEnabledWebChromeClient(nonVideoLayout, videoLayout, rootWebView);
