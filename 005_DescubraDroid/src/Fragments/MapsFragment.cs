@@ -161,7 +161,7 @@ namespace Descubra.Droid.Fragments
             _markers = new Marker[_landmarks.Count];
 
             var listView = View.FindViewById<ListView>(Resource.Id.listMapFilters);
-            listView.Adapter = new FilterAdapter(this, _filters);
+            listView.Adapter = new FilterAdapter(this, _filters.ToList());
             (listView.Adapter as FilterAdapter).OnChecked += MapsFragmentFilter_OnChecked;
 
             for (var i = 0; i < _landmarks.Count; i++)

@@ -4,6 +4,7 @@ using Android.Runtime;
 using Android.Views;
 using Android.Webkit;
 using Android.Widget;
+using Descubra.Core;
 using Descubra.Core.Managers;
 using Descubra.Data.Domain;
 using Descubra.Droid.Utils;
