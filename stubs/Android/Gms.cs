@@ -43,7 +43,8 @@ namespace Android.Gms.Maps
             return m;
         }
 
-        public void MoveCamera(CameraUpdate update) { }
+        internal CameraUpdate Camera;
+        public void MoveCamera(CameraUpdate update) => Camera = update;
         public void AnimateCamera(CameraUpdate update) { }
         internal void OnInfoWindowClick(Marker m) => InfoWindowClick?.Invoke(this, new InfoWindowClickEventArgs(m));
     }
@@ -72,11 +73,13 @@ namespace Android.Gms.Maps
 
     public class CameraUpdate : Java.Lang.Object
     {
+        internal LatLng Target;
+        internal float Zoom;
     }
 
     public static class CameraUpdateFactory
     {
-        public static CameraUpdate NewLatLngZoom(LatLng latLng, float zoom) => new CameraUpdate();
+        public static CameraUpdate NewLatLngZoom(LatLng latLng, float zoom) => new CameraUpdate { Target = latLng, Zoom = zoom };
         public static CameraUpdate NewCameraPosition(CameraPosition cameraPosition) => new CameraUpdate();
     }
 }
