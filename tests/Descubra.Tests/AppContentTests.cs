@@ -117,6 +117,8 @@ namespace Descubra.Tests
 				new[] { "[image] http://content-api.example/files/s42.jpg", "tvActivityName: Olaria Clara", "tvActivityAddress: Rua dos Oleiros 7, Ribeira Clara", "Louça de barro feita à mão." },
 				new[] { "Ligar", "E-mail", "Mapa", "Ir para..." }, "40.756,-7.089",
 				"CALL tel:+351 200 000 042", "SEND type=message/rfc822 EMAIL=olaria@teldalia.example", "VIEW geo:0,0?q=40.756,-7.089");
+			Has(s[3], "title \"Comércio\"");
+			Has(s[6], "title \"Comércio\"");
 		}
 
 		[Fact]

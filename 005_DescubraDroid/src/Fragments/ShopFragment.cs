@@ -40,7 +40,7 @@ namespace Descubra.Droid.Fragments
         {
             // The title is set here, before data loads, so it shows while the list is loading.
             AndroidUtils.ShowLoading(true);
-            Title = Resources.GetString(Resource.String.menu_eateries);
+            Title = Resources.GetString(Resource.String.menu_shoppings);
             ActionBarManager.Instance.SetActionBarText(Title);
 
             _parisheId = Arguments.GetInt("ParisheId");

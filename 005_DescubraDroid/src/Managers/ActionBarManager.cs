@@ -50,7 +50,8 @@ namespace Descubra.Droid.Managers
         }
 
         /// <summary>
-        /// Needs Setup to have been called first and the item to exist in the toolbar's menu.
+        /// Needs Setup to have been called first; an id with no item in the toolbar's menu changes
+        /// nothing.
         /// </summary>
         public void SetVisible(int ResourceId, bool visible = true)
         {
