@@ -94,14 +94,16 @@ namespace Android.Gms.Maps.Model
     {
         internal LatLng Position;
         internal string Title;
+        internal BitmapDescriptor Icon;
         public MarkerOptions SetPosition(LatLng latLng) { Position = latLng; return this; }
         public MarkerOptions SetTitle(string title) { Title = title; return this; }
-        public MarkerOptions InvokeIcon(BitmapDescriptor icon) => this;
+        public MarkerOptions InvokeIcon(BitmapDescriptor icon) { Icon = icon; return this; }
     }
 
     public class Marker : Java.Lang.Object
     {
-        internal Marker(string id, MarkerOptions o) { Id = id; Title = o.Title; Position = o.Position; }
+        internal Marker(string id, MarkerOptions o) { Id = id; Title = o.Title; Position = o.Position; Icon = o.Icon; }
+        internal readonly BitmapDescriptor Icon;
         public string Id { get; }
         public string Title { get; }
         public LatLng Position { get; }
@@ -110,11 +112,12 @@ namespace Android.Gms.Maps.Model
 
     public class BitmapDescriptor : Java.Lang.Object
     {
+        internal Bitmap Bitmap;
     }
 
     public static class BitmapDescriptorFactory
     {
-        public static BitmapDescriptor FromBitmap(Bitmap image) => new BitmapDescriptor();
+        public static BitmapDescriptor FromBitmap(Bitmap image) => new BitmapDescriptor { Bitmap = image };
     }
 
     public class CameraPosition : Java.Lang.Object

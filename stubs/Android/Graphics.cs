@@ -55,7 +55,8 @@ namespace Android.Graphics
 
     public class Bitmap : Java.Lang.Object
     {
-        public static Bitmap CreateScaledBitmap(Bitmap src, int dstWidth, int dstHeight, bool filter) => new Bitmap();
+        internal int Width, Height;
+        public static Bitmap CreateScaledBitmap(Bitmap src, int dstWidth, int dstHeight, bool filter) => new Bitmap { Width = dstWidth, Height = dstHeight };
     }
 
     /// <summary>Images are not decoded: any bytes give a bitmap.</summary>

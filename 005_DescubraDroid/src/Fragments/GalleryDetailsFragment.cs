@@ -164,9 +164,9 @@ namespace Descubra.Droid.Fragments
 					Android.Net.Uri uri;
 					if (OfflineManager.Instance.OfflineMode) {
 						// In offline mode the audio is read from the downloaded copy under the
-						// ApplicationData folder. Otherwise the stored value is parsed as a remote
+						// Personal folder. Otherwise the stored value is parsed as a remote
 						// URI.
-						uri = Android.Net.Uri.Parse (System.Environment.GetFolderPath (System.Environment.SpecialFolder.ApplicationData) + "/" + OfflineManager.Instance.GetPathToFileDownloaded (this._galleryImageDetail.AudioFile));
+						uri = Android.Net.Uri.Parse (System.Environment.GetFolderPath (System.Environment.SpecialFolder.Personal) + "/" + OfflineManager.Instance.GetPathToFileDownloaded (this._galleryImageDetail.AudioFile));
 					}
 					else {
 						uri = Android.Net.Uri.Parse (this._galleryImageDetail.AudioFile);
