@@ -107,6 +107,7 @@ namespace Android.Media
 
         public static MediaPlayer Create(Context context, Net.Uri uri)
         {
+            if (uri.ToString().StartsWith("/") && !System.IO.File.Exists(uri.ToString())) return null;  // a local file that is not there
             var p = new MediaPlayer { Source = uri.ToString() };
             lock (Host.Players) Host.Players.Add(p);
             return p;
