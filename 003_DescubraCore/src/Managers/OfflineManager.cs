@@ -316,12 +316,12 @@ namespace Descubra.Core.Managers
                     if (eateries != null)
                     {
                         int eateriesStep = 0;
-                        // Each category gets half the parish share, split across its items. With a
-                        // 550 share and 5 eateries: 275 / 5 = 55 per eatery.
+                        // Each of the four categories gets a quarter of the parish share, split across its
+                        // items. With a 550 share and 5 eateries: 137 / 5 = 27 per eatery.
                         if (eateries.Count > 0)
                             eateriesStep =
                                 (int)
-                                    Math.Ceiling((double) ((parishesStep/2)/(eateries.Count)));
+                                    Math.Ceiling((double) ((parishesStep/4)/(eateries.Count)));
                         foreach (var eatery in eateries)
                         {
                             var eateryDetail = await ContentService.GetEateryAsync(parish.Id, eatery.Id, language);
@@ -346,7 +346,7 @@ namespace Descubra.Core.Managers
                         int innsStep = 0;
                         if (inns.Count > 0)
                             innsStep =
-                                (int) Math.Ceiling((double) ((parishesStep/2)/inns.Count));
+                                (int) Math.Ceiling((double) ((parishesStep/4)/inns.Count));
                         foreach (var inn in inns)
                         {
                             var innDetail = await ContentService.GetInnAsync(parish.Id, inn.Id, language);
@@ -368,7 +368,7 @@ namespace Descubra.Core.Managers
                         int activitiesStep = 0;
                         if (activities.Count > 0)
                             activitiesStep =
-                                (int) Math.Ceiling((double) ((parishesStep/2)/activities.Count));
+                                (int) Math.Ceiling((double) ((parishesStep/4)/activities.Count));
                         foreach (var activity in activities)
                         {
                             var activityDetail = await ContentService.GetActivityAsync(parish.Id, activity.Id, language);
@@ -391,7 +391,7 @@ namespace Descubra.Core.Managers
                         int shoppingStep = 0;
                         if (shopping.Count > 0)
                             shoppingStep =
-                                (int) Math.Ceiling((double) ((parishesStep/2)/shopping.Count));
+                                (int) Math.Ceiling((double) ((parishesStep/4)/shopping.Count));
                         foreach (var shop in shopping)
                         {
                             var shopDetail = await ContentService.GetShopAsync(parish.Id, shop.Id, language);
