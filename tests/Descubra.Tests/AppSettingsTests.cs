@@ -30,7 +30,7 @@ namespace Descubra.Tests
 			Assert.Contains("listMapFilters", s[7]);
 			Assert.DoesNotContain("listMapFilters", s[8]);
 			Assert.Contains("toolbar: title \"Mapa\"", s[8]);
-			Assert.Contains("toolbar: title \"Informações\" (nav: Abrir menu) [share: Partilhar]", s[9]);
+			Assert.Contains("toolbar: title \"Informações\" (nav: Abrir menu) [share: Partilhar]\n", s[9]);
 			Assert.StartsWith("== MainActivity ==\n" + Menu + "fragment_main_text", s[10]);
 			Assert.Contains("(the app is closed)", s[11]);
 		}
@@ -38,8 +38,10 @@ namespace Descubra.Tests
 		[Fact]
 		public void ShareSendsTheScreensUrlThroughAChooser()
 		{
-			var s = Run("tap Abrir menu", "item left_drawer 11", "option share");
+			var s = Run("tap Abrir menu", "item left_drawer 11", "option share", "tap Abrir menu", Settings, "item left_drawer 1");
 			Assert.Contains("intent: android.intent.action.CHOOSER INTENT={android.intent.action.SEND http://teldalia.example/info type=text/plain TEXT=http://teldalia.example/info} TITLE=Partilhar", s[3]);
+			// A screen with no share URL shows no share item.
+			Assert.Contains("toolbar: title \"Idioma\" (nav: Abrir menu)\n", s[6]);
 		}
 
 		[Fact]

@@ -58,8 +58,14 @@ namespace Descubra.Droid.Managers
             toolbar.Menu.FindItem(ResourceId)?.SetVisible(visible);
         }
 
+        /// <summary>
+        /// Hides the screen items; the next screen shows its own.
+        /// </summary>
         public void ClearRightActionBar()
         {
+            SetVisible(Resource.Id.share, false);
+            SetVisible(Resource.Id.button_agenda, false);
+            SetVisible(Resource.Id.button_filters_map, false);
         }
     }
 }
