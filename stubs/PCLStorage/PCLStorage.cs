@@ -39,9 +39,7 @@ namespace PCLStorage
         {
             get
             {
-                var path = Environment.GetFolderPath(Environment.SpecialFolder.Personal, Environment.SpecialFolderOption.Create);
-                Directory.CreateDirectory(path);
-                return new LocalFolder(path);
+                return new LocalFolder(Environment.GetFolderPath(Environment.SpecialFolder.Personal, Environment.SpecialFolderOption.Create));
             }
         }
     }

@@ -127,15 +127,11 @@ namespace Lorvolia.SD.PCL.Utils.Web
             HttpResponseMessage response = await GetHttpResponseMessageAsync(url, userAgent, credential);
             using (Stream stream = await response.Content.ReadAsStreamAsync())
             {
-                string contentAsString = await response.Content.ReadAsStringAsync();
-
-                // State is an object[]: index 0 is the stream, index 1 the string. The task is
-                // awaited inside the using block, so the stream stays open while the task reads
-                // it.
+                // State is an object[] holding the stream. The task is awaited inside the using
+                // block, so the stream stays open while the task reads it.
                 return await Task.Factory.StartNew(state =>
                     {
                         Stream s = (state as object[])[0] as Stream;
-                        string contentAS = (state as object[])[1] as string;
 
                         using (MemoryStream memStream = CreateMemoryStream(s))
                         {
@@ -144,7 +140,7 @@ namespace Lorvolia.SD.PCL.Utils.Web
                             string contentAsUTF8 = EncodingHelper.ConvertToUTF8(streamReader.ReadToEnd(), encondingXML);
                             return XDocument.Parse(contentAsUTF8);
                         }
-                    }, new object[] { stream, contentAsString });
+                    }, new object[] { stream });
             }
         }
         /// <summary>
@@ -155,12 +151,9 @@ namespace Lorvolia.SD.PCL.Utils.Web
             HttpResponseMessage response = await GetHttpResponseMessageAsync(url, userAgent, credential, cancellationToken);
             using (Stream stream = await response.Content.ReadAsStreamAsync())
             {
-                string contentAsString = await response.Content.ReadAsStringAsync();
-
                 return await Task.Factory.StartNew(state =>
                 {
                     Stream s = (state as object[])[0] as Stream;
-                    string contentAS = (state as object[])[1] as string;
 
                     using (MemoryStream memStream = CreateMemoryStream(s))
                     {
@@ -169,7 +162,7 @@ namespace Lorvolia.SD.PCL.Utils.Web
                         string contentAsUTF8 = EncodingHelper.ConvertToUTF8(streamReader.ReadToEnd(), encondingXML);
                         return XDocument.Parse(contentAsUTF8);
                     }
-                }, new object[] { stream, contentAsString }, cancellationToken);
+                }, new object[] { stream }, cancellationToken);
             }
         }
         public static async Task<XDocument> GetResponseAsync(string url, string userAgent)
