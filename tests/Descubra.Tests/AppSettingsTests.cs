@@ -47,14 +47,16 @@ namespace Descubra.Tests
 		[Fact]
 		public void LanguageReloadsTheMenusAndContentAndIsKept()
 		{
-			var s = Run("tap Abrir menu", "item left_drawer 11", "tap Abrir menu", Settings, "item left_drawer 1", "select languageSpinner 1", "tap Abrir menu", "back", "back",
+			var s = Run("tap Abrir menu", "item left_drawer 4", "item left_drawer 2", "tap Abrir menu", "item left_drawer 0", Settings, "item left_drawer 1", "select languageSpinner 1", "tap Abrir menu", "back", "back",
 				"tap Open menu", "item left_drawer 0", "item left_drawer 4", "item left_drawer 2");
-			Assert.Contains("toolbar: title \"Language\"", s[6]);
-			Assert.Contains("[0] Back\n    [1] Language\n    [2] Font size\n    [3] Offline mode\n", s[7]);
-			Assert.Contains("toolbar: title \"Menu\" (nav: Open menu)\nfragment_main_text", s[9]);
-			Assert.Contains("[0] Search\n    [1] Highlights\n    [2] Map\n", s[11]);
-			Assert.Contains("toolbar: title \"History\"", s[13]);
-			Assert.Contains("An old town", s[13]);
+			Assert.Contains("Uma vila antiga", s[3]);
+			Assert.Contains("toolbar: title \"Language\"", s[8]);
+			Assert.Contains("[0] Back\n    [1] Language\n    [2] Font size\n    [3] Offline mode\n", s[9]);
+			Assert.Contains("toolbar: title \"Menu\" (nav: Open menu)\nfragment_main_text", s[11]);
+			Assert.Contains("[0] Search\n    [1] Highlights\n    [2] Map\n", s[13]);
+			// History was read in Portuguese before the switch; it is read again in English.
+			Assert.Contains("toolbar: title \"History\"", s[15]);
+			Assert.Contains("An old town", s[15]);
 			s = Run("tap Open menu", Settings, "item left_drawer 1");
 			Assert.Contains("[12] Settings", s[1]);
 			Assert.Contains("languageSpinner: spinner [1] English of 2", s[3]);

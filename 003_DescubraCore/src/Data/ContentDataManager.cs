@@ -9,9 +9,10 @@ using System.Collections.Generic;
 namespace Descubra.Core.Data
 {
     /// <summary>
-    /// Each getter builds one string key and uses that same string for both the offline read and
-    /// the cached online fetch. Changing a key's format therefore means stored copies written under
-    /// the old key are no longer found.
+    /// Each getter builds one string key for the offline read and the cached online fetch. The
+    /// online key ends in the language it is given; the offline read keeps "_pt", because the
+    /// offline copy is downloaded in Portuguese only. Changing a key's format therefore means
+    /// stored copies written under the old key are no longer found.
     /// </summary>
     public class ContentDataManager : AbstractDataManager
     {
@@ -24,7 +25,7 @@ namespace Descubra.Core.Data
                 return await OfflineManager.Instance.GetObjectAsync<County>("GetCountAsync_pt");
 
             return await GetGenericItemAsync<County>(
-                "GetCountAsync_pt",
+                "GetCountAsync_" + language,
                 () => ServiceFactory.Create<ContentService>().GetCountyAsync(language),
                 policy: policy
             );
@@ -36,7 +37,7 @@ namespace Descubra.Core.Data
                 return await OfflineManager.Instance.GetObjectAsync<IList<Parish>>("GetParishesAsync_pt") ?? new List<Parish>();
 
             return await GetGenericCollectionAsync(
-                "GetParishesAsync_pt",
+                "GetParishesAsync_" + language,
                 () => ServiceFactory.Create<ContentService>().GetParishesAsync(language),
                 policy: policy
             );
@@ -48,7 +49,7 @@ namespace Descubra.Core.Data
                 return await OfflineManager.Instance.GetObjectAsync<ParishDetail>("GetParishAsync_" + parishId + "_pt");
 
             return await  GetGenericItemAsync(
-                "GetParishAsync_" + parishId + "_pt",
+                "GetParishAsync_" + parishId + "_" + language,
                 () => ServiceFactory.Create<ContentService>().GetParishAsync(parishId, language),
                 policy: policy
             );
@@ -60,7 +61,7 @@ namespace Descubra.Core.Data
                 return await OfflineManager.Instance.GetObjectAsync<IList<Eatery>>("GetEateriesAsync_" + parishId + "_pt") ?? new List<Eatery>();
 
             return await GetGenericCollectionAsync(
-                "GetEateriesAsync_" + parishId + "_pt",
+                "GetEateriesAsync_" + parishId + "_" + language,
                 () => ServiceFactory.Create<ContentService>().GetEateriesAsync(parishId, language),
                 policy: policy
             );
@@ -72,7 +73,7 @@ namespace Descubra.Core.Data
                 return await OfflineManager.Instance.GetObjectAsync<EateryDetail>("GetEateryAsync_" + parishId + "_" + eateryId + "_pt");
 
             return await GetGenericItemAsync(
-                "GetEateryAsync_" + parishId + "_" + eateryId + "_pt",
+                "GetEateryAsync_" + parishId + "_" + eateryId + "_" + language,
                 () => ServiceFactory.Create<ContentService>().GetEateryAsync(parishId, eateryId, language),
                 policy: policy
             );
@@ -84,7 +85,7 @@ namespace Descubra.Core.Data
                 return await OfflineManager.Instance.GetObjectAsync<IList<Inn>>("GetInnsAsync_" + parishId + "_pt") ?? new List<Inn>();
 
             return await GetGenericCollectionAsync(
-                "GetInnsAsync_" + parishId + "_pt",
+                "GetInnsAsync_" + parishId + "_" + language,
                 () => ServiceFactory.Create<ContentService>().GetInnsAsync(parishId, language),
                 policy: policy
             );
@@ -96,7 +97,7 @@ namespace Descubra.Core.Data
                 return await OfflineManager.Instance.GetObjectAsync<InnDetail>("GetInnAsync_" + parishId + "_" + innId + "_pt");
 
             return await GetGenericItemAsync(
-                "GetInnAsync_" + parishId + "_" + innId + "_pt",
+                "GetInnAsync_" + parishId + "_" + innId + "_" + language,
                 () => ServiceFactory.Create<ContentService>().GetInnAsync(parishId, innId, language),
                 policy: policy
             );
@@ -108,7 +109,7 @@ namespace Descubra.Core.Data
                 return await OfflineManager.Instance.GetObjectAsync<IList<Activity>>("GetActivitiesAsync_" + parishId + "_pt") ?? new List<Activity>();
 
             return await GetGenericCollectionAsync(
-                "GetActivitiesAsync_" + parishId + "_pt",
+                "GetActivitiesAsync_" + parishId + "_" + language,
                 () => ServiceFactory.Create<ContentService>().GetActivitiesAsync(parishId, language),
                 policy: policy
             );
@@ -120,7 +121,7 @@ namespace Descubra.Core.Data
                 return await OfflineManager.Instance.GetObjectAsync<ActivityDetail>("GetActivityAsync_" + parishId + "_" + activityId + "_pt");
 
             return await GetGenericItemAsync(
-                "GetActivityAsync_" + parishId + "_" + activityId + "_pt",
+                "GetActivityAsync_" + parishId + "_" + activityId + "_" + language,
                 () => ServiceFactory.Create<ContentService>().GetActivityAsync(parishId, activityId, language),
                 policy: policy
             );
@@ -132,7 +133,7 @@ namespace Descubra.Core.Data
                 return await OfflineManager.Instance.GetObjectAsync<IList<Shop>>("GetShoppingAsync_" + parishId + "_pt") ?? new List<Shop>();
 
             return await GetGenericCollectionAsync(
-                "GetShoppingAsync_" + parishId + "_pt",
+                "GetShoppingAsync_" + parishId + "_" + language,
                 () => ServiceFactory.Create<ContentService>().GetShoppingAsync(parishId, language),
                 policy: policy
             );
@@ -144,7 +145,7 @@ namespace Descubra.Core.Data
                 return await OfflineManager.Instance.GetObjectAsync<ShopDetail>("GetShopAsync_" + parishId + "_" + shopId + "_pt");
 
             return await GetGenericItemAsync(
-                "GetShopAsync_" + parishId + "_" + shopId + "_pt",
+                "GetShopAsync_" + parishId + "_" + shopId + "_" + language,
                 () => ServiceFactory.Create<ContentService>().GetShopAsync(parishId, shopId, language),
                 policy: policy
             );
@@ -156,7 +157,7 @@ namespace Descubra.Core.Data
                 return await OfflineManager.Instance.GetObjectAsync<Information>("GetInformationAsync_pt");
 
             return await GetGenericItemAsync(
-                "GetInformationAsync_pt",
+                "GetInformationAsync_" + language,
                 () => ServiceFactory.Create<ContentService>().GetInformationAsync(language),
                 policy: policy
             );
@@ -168,7 +169,7 @@ namespace Descubra.Core.Data
                 return await OfflineManager.Instance.GetObjectAsync<Gallery>("GetGalleryAsync_pt_" + pageNumber);
 
             return await GetGenericItemAsync(
-                "GetGalleryAsync_pt_" + pageNumber,
+                "GetGalleryAsync_" + language + "_" + pageNumber,
                 () => ServiceFactory.Create<ContentService>().GetGalleryAsync(language, pageNumber),
                 policy: policy
             );
@@ -180,7 +181,7 @@ namespace Descubra.Core.Data
                 return await OfflineManager.Instance.GetObjectAsync<GalleryImageDetail>("GetImageAsync_" + imageId + "_pt");
 
             return await GetGenericItemAsync(
-                "GetImageAsync_" + imageId + "_pt",
+                "GetImageAsync_" + imageId + "_" + language,
                 () => ServiceFactory.Create<ContentService>().GetImageAsync(imageId, language),
                 policy: policy
             );
@@ -192,7 +193,7 @@ namespace Descubra.Core.Data
             // GetGenericCollectionAsync with the given policy, even when the device is marked
             // offline.
             return await GetGenericCollectionAsync(
-                "GetAgendaEventsByDayAsync_" + year + "_" + month + "_" + day + "_pt",
+                "GetAgendaEventsByDayAsync_" + year + "_" + month + "_" + day + "_" + language,
                 () => ServiceFactory.Create<ContentService>().GetAgendaEventsByDayAsync(year, month, day, language),
                 policy: policy
             );
@@ -207,7 +208,7 @@ namespace Descubra.Core.Data
                 return await OfflineManager.Instance.GetObjectAsync<IList<AgendaEventSummary>>("GetAgendaEventsFromDayAsync_" + year + "_" + month + "_" + day + "_pt") ?? new List<AgendaEventSummary>();
 
             return await GetGenericCollectionAsync(
-                "GetAgendaEventsFromDayAsync_" + year + "_" + month + "_" + day + "_pt",
+                "GetAgendaEventsFromDayAsync_" + year + "_" + month + "_" + day + "_" + language,
                 () => ServiceFactory.Create<ContentService>().GetAgendaEventsFromDayAsync(year, month, day, language),
                 policy: policy
             );
@@ -219,7 +220,7 @@ namespace Descubra.Core.Data
                 return await OfflineManager.Instance.GetObjectAsync<AgendaEventDetail>("GetAgendaEventAsync_" + agendaEventId + "_pt");
 
             return await GetGenericItemAsync(
-                "GetAgendaEventAsync_" + agendaEventId + "_pt",
+                "GetAgendaEventAsync_" + agendaEventId + "_" + language,
                 () => ServiceFactory.Create<ContentService>().GetAgendaEventAsync(agendaEventId, language),
                 policy: policy
             );
@@ -230,7 +231,7 @@ namespace Descubra.Core.Data
             // This method does not consult OfflineManager. The result is a list of day numbers,
             // and its key holds only the year and month.
             return await GetGenericCollectionAsync(
-                "GetAgendaEventsDaysByMonthAsync_" + year + "_" + month + "_pt",
+                "GetAgendaEventsDaysByMonthAsync_" + year + "_" + month + "_" + language,
                 () => ServiceFactory.Create<ContentService>().GetAgendaEventsDaysByMonthAsync(year, month, language),
                 policy: policy
             );
@@ -241,7 +242,7 @@ namespace Descubra.Core.Data
             // This method does not consult OfflineManager and always delegates to
             // GetGenericCollectionAsync with the given policy.
             return await GetGenericCollectionAsync(
-                "GetMapFiltersAsync_pt",
+                "GetMapFiltersAsync_" + language,
                 () => ServiceFactory.Create<ContentService>().GetMapFiltersAsync(language),
                 policy: policy
             );
@@ -252,7 +253,7 @@ namespace Descubra.Core.Data
             // This method does not consult OfflineManager. There is one key for the whole landmark
             // list.
             return await GetGenericCollectionAsync(
-                "GetLandmarksAsync_pt",
+                "GetLandmarksAsync_" + language,
                 () => ServiceFactory.Create<ContentService>().GetLandmarksAsync(language),
                 policy: policy
             );
@@ -261,9 +262,9 @@ namespace Descubra.Core.Data
         public async System.Threading.Tasks.Task<InterestPoint> GetInterestPointAsync(int interestPointId, string language = "pt", DataSourcePolicy policy = DataSourcePolicy.OnlineIfFails)
         {
             // This is a single-item getter without an OfflineMode branch, keyed per
-            // interestPointId as "GetInterestPointAsync_<id>_pt".
+            // interestPointId and language as "GetInterestPointAsync_<id>_<language>".
             return await GetGenericItemAsync(
-                "GetInterestPointAsync_" + interestPointId + "_pt",
+                "GetInterestPointAsync_" + interestPointId + "_" + language,
                 () => ServiceFactory.Create<ContentService>().GetInterestPointAsync(interestPointId, language),
                 policy: policy
             );
@@ -275,7 +276,7 @@ namespace Descubra.Core.Data
                 return await OfflineManager.Instance.GetObjectAsync<IList<Highlight>>("GetHighlightsAsync_pt") ?? new List<Highlight>();
 
             return await GetGenericCollectionAsync(
-                "GetHighlightsAsync_pt",
+                "GetHighlightsAsync_" + language,
                 () => ServiceFactory.Create<ContentService>().GetHighlightsAsync(language),
                 policy: policy
             );
@@ -287,7 +288,7 @@ namespace Descubra.Core.Data
                 return await OfflineManager.Instance.GetObjectAsync<HighlightDetail>("GetHighlightAsync_" + highlightId + "_pt");
 
             return await GetGenericItemAsync(
-                "GetHighlightAsync_" + highlightId + "_pt",
+                "GetHighlightAsync_" + highlightId + "_" + language,
                 () => ServiceFactory.Create<ContentService>().GetHighlightAsync(highlightId, language),
                 policy: policy
             );
@@ -315,7 +316,7 @@ namespace Descubra.Core.Data
                 return await OfflineManager.Instance.GetObjectAsync<IList<MenuItemServiceModel>>("GetMenuAsync_pt") ?? new List<MenuItemServiceModel>();
 
             return await GetGenericCollectionAsync(
-                "GetMenuAsync_pt",
+                "GetMenuAsync_" + language,
                 () => ServiceFactory.Create<ContentService>().GetMenuAsync(language),
                 policy: policy
             );
