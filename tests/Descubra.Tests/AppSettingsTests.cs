@@ -24,15 +24,18 @@ namespace Descubra.Tests
 		[Fact]
 		public void BackClosesTheDrawerThenTheFilterPanelThenPopsScreens()
 		{
-			var s = Run("tap Abrir menu", "item left_drawer 11", "tap Abrir menu", "item left_drawer 2", "option button_filters_map", "tap Abrir menu", "back", "back", "back", "back", "back");
+			var s = Run("tap Abrir menu", "item left_drawer 11", "tap Abrir menu", "item left_drawer 2", "option button_filters_map", "tap Abrir menu", "back", "back",
+				"option button_filters_map", "tap txtFilters", "back", "back", "back");
 			Assert.Contains("drawer open", s[6]);
 			Assert.DoesNotContain("drawer open", s[7]);
 			Assert.Contains("listMapFilters", s[7]);
 			Assert.DoesNotContain("listMapFilters", s[8]);
 			Assert.Contains("toolbar: title \"Mapa\"", s[8]);
-			Assert.Contains("toolbar: title \"Informações\" (nav: Abrir menu) [share: Partilhar]\n", s[9]);
-			Assert.StartsWith("== MainActivity ==\n" + Menu + "fragment_main_text", s[10]);
-			Assert.Contains("(the app is closed)", s[11]);
+			// The panel closed by its title leaves nothing for back to close.
+			Assert.DoesNotContain("listMapFilters", s[10]);
+			Assert.Contains("toolbar: title \"Informações\" (nav: Abrir menu) [share: Partilhar]\n", s[11]);
+			Assert.StartsWith("== MainActivity ==\n" + Menu + "fragment_main_text", s[12]);
+			Assert.Contains("(the app is closed)", s[13]);
 		}
 
 		[Fact]

@@ -206,6 +206,7 @@ namespace Descubra.Droid.Fragments
 		{
 			var linearFilters = View.FindViewById<LinearLayout>(Resource.Id.linearFilters);
              linearFilters.Visibility = ViewStates.Gone;
+             IsFiltersOpen = false;
 		}
 
         private void FilterMarkers()
