@@ -1,3 +1,4 @@
+using System.Runtime.CompilerServices;
 using System.Text;
 
 namespace Lorvolia.SD.PCL.Utils
@@ -7,6 +8,18 @@ namespace Lorvolia.SD.PCL.Utils
     /// </summary>
     public static class EncodingHelper
     {
+        /// <summary>
+        /// Runs once, when the library is loaded, so that every caller's Encoding.GetEncoding also
+        /// knows the code pages (windows-1252 and the like), not only Latin-1, ASCII and UTF.
+        /// </summary>
+#pragma warning disable CA2255 // a library's own registration, on purpose for every caller
+        [ModuleInitializer]
+        internal static void RegisterCodePages()
+        {
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+        }
+#pragma warning restore CA2255
+
         #region Public Methods
 
         public static string ConvertToUTF8(string str, string encoding)

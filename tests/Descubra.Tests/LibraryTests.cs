@@ -103,9 +103,11 @@ namespace Descubra.Tests
         [Fact]
         public void WebRequestHelper_TakesTheEncodingFromTheDeclarationElseUtf8()
         {
-            var latin1 = new MemoryStream(Encoding.Latin1.GetBytes("<?xml version=\"1.0\" encoding=\"ISO-8859-1\"?><p>Sé</p>"));
-            Assert.Equal("ISO-8859-1", WebRequestHelper.GetXmlEncondingFromStream(latin1));
-            Assert.Equal("<p>Sé</p>", XDocument.Parse(new StreamReader(latin1, Encoding.GetEncoding("ISO-8859-1")).ReadToEnd()).Root.ToString());
+            // A code page beyond Latin-1: byte 0x80 is the euro sign in windows-1252.
+            var cp1252 = new MemoryStream(Encoding.Latin1.GetBytes("<?xml version=\"1.0\" encoding=\"windows-1252\"?><p>Sé \u0080</p>"));
+            var declared = WebRequestHelper.GetXmlEncondingFromStream(cp1252);
+            Assert.Equal("windows-1252", declared);
+            Assert.Equal("<p>Sé €</p>", XDocument.Parse(EncodingHelper.ConvertToUTF8(new StreamReader(cp1252, Encoding.GetEncoding(declared)).ReadToEnd(), declared)).Root.ToString());
             Assert.Equal("utf-8", WebRequestHelper.GetXmlEncondingFromStream(new MemoryStream(Encoding.UTF8.GetBytes("<p/>"))));
         }
 

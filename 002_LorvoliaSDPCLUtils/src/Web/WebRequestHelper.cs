@@ -118,9 +118,8 @@ namespace Lorvolia.SD.PCL.Utils.Web
             return await GetResponseAsync(url, COMMON_NETWORK_CREDENTIAL, cancellationToken);
         }
         /// <summary>
-        /// HttpClient path with an optional user agent. The body is read both as a stream and as a
-        /// string. The string is what gets converted and parsed; the buffered stream only supplies
-        /// the declared encoding.
+        /// HttpClient path with an optional user agent. The body is buffered from the stream, which
+        /// supplies the declared encoding; the text read with it is what gets converted and parsed.
         /// </summary>
         public static async Task<XDocument> GetResponseAsync(string url, string userAgent, NetworkCredential credential)
         {
