@@ -64,7 +64,6 @@ namespace Descubra.Droid.Fragments
 
             //ToolBar
             ActionBarManager.Instance.SetVisible(Resource.Id.imgBackButton, true);
-            // The title reuses the eateries menu string even though this shows a shop.
             Title = Resources.GetString(Resource.String.menu_shoppings);
             ActionBarManager.Instance.SetActionBarText(Title);
 
