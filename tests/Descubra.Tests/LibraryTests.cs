@@ -6,6 +6,7 @@ using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Xml.Linq;
 using Lorvolia.SD.PCL.Utils;
@@ -86,8 +87,19 @@ namespace Descubra.Tests
                 Assert.Equal("Teldália", doc.Root.ElementWithNamespace("name", "urn:t").Value);
 
                 var file = new TempFile();
-                try { Assert.Contains("<name>Teldália</name>", await (await FileDownloadHelper.DownloadFile(url, file)).ReadAllTextAsync()); }
+                try
+                {
+                    Assert.Contains("<name>Teldália</name>", await (await FileDownloadHelper.DownloadFile(url, file)).ReadAllTextAsync());
+                    // An error status fails the download and leaves the file as it was.
+                    await Assert.ThrowsAsync<HttpRequestException>(() => FileDownloadHelper.DownloadFile(root + "missing", file));
+                    Assert.Contains("<name>Teldália</name>", await file.ReadAllTextAsync());
+                }
                 finally { File.Delete(file.Path); }
+
+                // Cancelling the token ends a request that the server has not answered yet.
+                var slow = WebRequestHelper.GetResponseAsync(root + "slow", new CancellationTokenSource(200).Token);
+                Assert.Same(slow, await Task.WhenAny(slow, Task.Delay(5000)));
+                await Assert.ThrowsAsync<WebException>(() => slow);
             }
         }
 
@@ -161,6 +173,8 @@ namespace Descubra.Tests
                 while (listener.IsListening)
                 {
                     var c = await listener.GetContextAsync();
+                    if (c.Request.Url.AbsolutePath == "/slow") await Task.Delay(10000);
+                    if (c.Request.Url.AbsolutePath == "/missing") c.Response.StatusCode = 404;
                     var body = Encoding.Latin1.GetBytes("<?xml version=\"1.0\" encoding=\"ISO-8859-1\"?><place xmlns=\"urn:t\" id=\"" + c.Request.QueryString["id"] + "\"><name>Teldália</name></place>");
                     c.Response.ContentType = "text/xml; charset=ISO-8859-1";
                     c.Response.OutputStream.Write(body, 0, body.Length);

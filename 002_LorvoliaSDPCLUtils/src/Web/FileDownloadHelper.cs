@@ -11,8 +11,7 @@ namespace Lorvolia.SD.PCL.Utils.Web
 
         /// <summary>
         /// Fetches the URL as text and writes it into the given file. Any failure, whether network,
-        /// HTTP read or write, is swallowed. The same file is returned either way, so callers
-        /// cannot tell success from failure.
+        /// an error status, HTTP read or write, is thrown to the caller.
         /// </summary>
         public static async Task<IFile> DownloadFile(string url, IFile file)
         {
@@ -21,15 +20,15 @@ namespace Lorvolia.SD.PCL.Utils.Web
                 using (var client = new HttpClient())
                 {
                     var response = await client.GetAsync(url);
+                    response.EnsureSuccessStatusCode();
 
-                    // The HTTP status is not checked, so an error page body is written like real
-                    // content. Content is read as a string, so binary data is not preserved.
+                    // Content is read as a string, so binary data is not preserved.
                     await file.WriteAllTextAsync(await response.Content.ReadAsStringAsync());
                 }
             }
             catch (Exception)
             {
-                
+                throw;
             }
 
             return file;

@@ -47,8 +47,8 @@ namespace Lorvolia.SD.PCL.Utils.Web
         #region Public Methods
 
         /// <summary>
-        /// Builds url?name=value&amp;... with no URL encoding. An empty parameter list leaves a
-        /// trailing "?", because only a trailing "&amp;" is trimmed.
+        /// Builds url?name=value&amp;... with no URL encoding. An empty parameter list gives the url
+        /// alone.
         /// </summary>
         public static string CreateQueryString(string url, List<Parameter> parameters)
         {
@@ -58,7 +58,7 @@ namespace Lorvolia.SD.PCL.Utils.Web
             {
                 queryString += string.Format("{0}={1}&", par.Name, par.Value);
             }
-            if (queryString.EndsWith("&"))
+            if (queryString.EndsWith("&") || queryString.EndsWith("?"))
                 queryString = queryString.Remove(queryString.Length - 1);
             return queryString;
         }
@@ -73,9 +73,8 @@ namespace Lorvolia.SD.PCL.Utils.Web
         /// </summary>
         private List<Parameter> ParseParametersFromQueryString(string queryString, out string url)
         {
-            // Empty pieces are dropped, so "?x=1" yields only "x=1", which then becomes the URL
-            // and no parameters are produced.
-            var parameters = queryString.Split(new string[] { "?" }, System.StringSplitOptions.RemoveEmptyEntries);
+            // Empty pieces are kept, so "?x=1" gives an empty URL and the parameter x=1.
+            var parameters = queryString.Split(new string[] { "?" }, System.StringSplitOptions.None);
             url = string.Empty;
             if (queryString.Length > 0)
             {
@@ -90,10 +89,9 @@ namespace Lorvolia.SD.PCL.Utils.Web
                         List<Parameter> lstParameters = new List<Parameter>();
                         foreach (var par in queryParameters)
                         {
-                            // Empty pieces are dropped, so "=v" makes Name "v" and an empty Value.
-                            // With "a=b=c", the Value is empty because there are more than two
-                            // pieces.
-                            string[] param = par.Split(new string[] { "=" }, System.StringSplitOptions.RemoveEmptyEntries);
+                            // Only the first "=" splits, so "=v" makes an empty Name and Value "v",
+                            // and "a=b=c" makes Name "a" and Value "b=c".
+                            string[] param = par.Split(new string[] { "=" }, 2, System.StringSplitOptions.None);
                             if (param.Length > 0)
                             {
                                 Parameter parameter = new Parameter();

@@ -239,12 +239,18 @@ namespace Lorvolia.SD.PCL.Utils.Web
 
             return (HttpWebResponse)await request.GetResponseAsync();
         }
+        /// <summary>
+        /// Same as the overload above; cancelling the token aborts the request in flight.
+        /// </summary>
         public static async Task<HttpWebResponse> GetHttpWebResponseAsync(string url, NetworkCredential credential, CancellationToken cancellationToken)
         {
             WebRequest request = WebRequest.Create(new Uri(url));
             request.Credentials = credential;
 
-            return (HttpWebResponse)await request.GetResponseAsync();
+            using (cancellationToken.Register(request.Abort))
+            {
+                return (HttpWebResponse)await request.GetResponseAsync();
+            }
         }
         public static async Task<HttpWebResponse> GetHttpWebResponseAsync(string url)
         {
