@@ -4,6 +4,9 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
@@ -127,6 +130,14 @@ namespace Descubra.Tests
 			Assert.Equal(62, (await s.GetHighlightAsync(72)).RelatedId);
 			Assert.Equal(2, (await s.GetSocialNetworksAsync()).Count);
 			Assert.Equal(MenuItemType.Shopping, (await s.GetMenuAsync())[0].Type);
+			// A network failure reaches the caller as itself.
+			var proxy = HttpClient.DefaultProxy;
+			var closed = new TcpListener(IPAddress.Loopback, 0);
+			closed.Start();
+			HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + ((IPEndPoint)closed.LocalEndpoint).Port);
+			closed.Stop();
+			try { await Assert.ThrowsAsync<HttpRequestException>(() => s.GetCountyAsync()); }
+			finally { HttpClient.DefaultProxy = proxy; }
 		}
 
 		[Fact]
@@ -190,6 +201,13 @@ namespace Descubra.Tests
 			Assert.Equal(2, Directory.GetDirectories(Home).Length);
 			Assert.Equal(folder, File.ReadAllText(Path.Combine(Home, "offline")));
 			Assert.Equal(folder, o.OfflineFolder.Name);
+			// A file that cannot be downloaded fails the update the same way.
+			h = (_, e) => { if (e.PropertyName == "CurrentMajorStep" && o.CurrentMajorStep == 4) o.Downloadables.Enqueue(F("none.jpg")); };
+			o.PropertyChanged += h;
+			try { Assert.False(await o.UpdateContentAsync()); }
+			finally { o.PropertyChanged -= h; }
+			Assert.False(o.Updating);
+			Assert.Equal(folder, File.ReadAllText(Path.Combine(Home, "offline")));
 			var started = new OfflineManager();
 			await started.SetupAsync();
 			var path = started.GetPathToFileDownloaded(F("p1.jpg"));
@@ -239,6 +257,10 @@ namespace Descubra.Tests
 			Assert.Equal(D(7) + " - " + D(12), DateHelper.EventDatesToString(e[63]));
 			Assert.Equal(D(7) + " - " + D(12), DateHelper.EventScheduleToString(e[63].EventSchedule[0]));
 			Assert.Equal(D(20, " 09:00"), DateHelper.EventDatesToString(e[64]));
+			// An unset all-day flag shows the times.
+			var unset = new AgendaEventSchedule { StartDate = T.AddHours(9), EndDate = T.AddDays(2).AddHours(9) };
+			Assert.Equal(D(0, " 09:00") + " - " + D(2, " 09:00"), DateHelper.EventScheduleToString(unset));
+			Assert.Equal(D(0, " 09:00"), DateHelper.EventDatesToString(new AgendaEvent { EventSchedule = new List<AgendaEventSchedule> { new AgendaEventSchedule { StartDate = T.AddHours(9) } } }));
 			Assert.Equal("", DateHelper.EventDatesToString(new AgendaEvent()));
 		}
 

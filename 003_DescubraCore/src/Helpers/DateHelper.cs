@@ -23,8 +23,8 @@ namespace Descubra.Core.Helpers
             if (schedule[0].EndDate == null)
             {
                 
-                // Assumes IsAllDay has a value; an event lasting all day shows only the date.
-                return schedule[0].StartDate.ToString("dd/MM/yyyy" + (schedule[0].IsAllDay.Value ? "" : " HH:mm"));
+                // An event lasting all day shows only the date; an unset IsAllDay shows the time.
+                return schedule[0].StartDate.ToString("dd/MM/yyyy" + (schedule[0].IsAllDay == true ? "" : " HH:mm"));
             }
 
             // Same calendar day shows just the date, with no times, whatever IsAllDay says.
@@ -46,7 +46,7 @@ namespace Descubra.Core.Helpers
             }
             if (schedule.EndDate == null)
             {
-                return schedule.StartDate.ToString("dd/MM/yyyy" + (schedule.IsAllDay.Value ? "" : " HH:mm"));
+                return schedule.StartDate.ToString("dd/MM/yyyy" + (schedule.IsAllDay == true ? "" : " HH:mm"));
             }
 
             if (schedule.StartDate.Day == schedule.EndDate.Value.Day &&
@@ -62,9 +62,9 @@ namespace Descubra.Core.Helpers
                 return schedule.StartDate.ToString("dd/MM/yyyy HH:mm - ") + schedule.EndDate.Value.ToString("HH:mm");
             }
 
-            // Multi-day span: times appear on both ends only when not all day.
-            return schedule.StartDate.ToString("dd/MM/yyyy" + (schedule.IsAllDay.Value?"":" HH:mm")) + " - "
-                   + schedule.EndDate.Value.ToString("dd/MM/yyyy" + (schedule.IsAllDay.Value ? "" : " HH:mm"));
+            // Multi-day span: times appear on both ends unless all day.
+            return schedule.StartDate.ToString("dd/MM/yyyy" + (schedule.IsAllDay == true?"":" HH:mm")) + " - "
+                   + schedule.EndDate.Value.ToString("dd/MM/yyyy" + (schedule.IsAllDay == true ? "" : " HH:mm"));
         }
     }
 }

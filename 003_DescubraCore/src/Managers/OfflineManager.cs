@@ -224,7 +224,11 @@ namespace Descubra.Core.Managers
             CurrentMajorStep = 4;
 
             bool downloaded = await GetDownloadablesAsync(updateFolder);
-            if (!downloaded) return false;
+            if (!downloaded)
+            {
+                Updating = false;
+                return false;
+            }
             #region OK DataFiles -> Now Set Current
 
             IFile offlineNewDatesFile = await FileSystem.Current.LocalStorage.CreateFileAsync("offline",
@@ -663,6 +667,8 @@ namespace Descubra.Core.Managers
                 }
                 catch (Exception)
                 {
+                    // A file that fails stops the update, so the previous copy stays in use.
+                    return false;
                 }
             }
 

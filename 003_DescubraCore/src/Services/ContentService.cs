@@ -31,7 +31,7 @@ namespace Descubra.Core.Services
             }
             catch (Exception)
             {
-                return null;
+                throw;
             }
         }
         #endregion
@@ -147,7 +147,7 @@ namespace Descubra.Core.Services
         {
             var result = await GetAsync(string.Format("http://content-api.example/api/v1/Agenda/Days?year={0}&month={1}&day={2}", year, month, day), language);
 
-            return JsonConvert.DeserializeObject<IList<AgendaEventSummary>>(result).OrderBy(a => a.EventSchedule.FirstOrDefault().StartDate).ToList();
+            return JsonConvert.DeserializeObject<IList<AgendaEventSummary>>(result).OrderBy(a => a.EventSchedule.FirstOrDefault()?.StartDate).ToList();
         }
 
         public async Task<AgendaEventDetail> GetAgendaEventAsync(int agendaEventId, string language = "pt")
