@@ -104,6 +104,31 @@ namespace Descubra.Tests
 		}
 
 		[Fact]
+		public void BrowseScreensLeftWhileLoadingLeaveNoLoadingIndicator()
+		{
+			var s = RunLeavingWhileLoading("tap Abrir menu", "item left_drawer 2", "back", "wait 2000", "tap Abrir menu", "item left_drawer 3", "wait 1500", "item galleryGridView 0", "back", "wait 1500",
+				"tap Abrir menu", "item left_drawer 10", "wait 1500", "item agendaList 1", "back", "wait 1500", "option button_agenda", "back", "wait 1500",
+				"option button_agenda", "wait 1500", "select monthSpinner " + Today.Month % 12, "back", "wait 1500",
+				"option button_agenda", "wait 1500", "item calendarGridView " + Cell(Today), "back", "wait 1500");
+			Assert.Contains("toolbar: title \"Menu\"", s[4]);
+			Assert.Contains("galleryGridView", s[10]);
+			// Back from a day being opened leaves the agenda as it was.
+			Assert.Contains("agendaList: list (4)", s.Last());
+		}
+
+		[Fact]
+		public void AgendaEventNotStoredShowsNothingWithoutANetwork()
+		{
+			Run("tap Abrir menu", "item left_drawer 10");
+			var s = RunWith("--offline-network", "tap OK", "tap OK", "tap Abrir menu", "item left_drawer 10", "tap OK", "item agendaList 1", "tap OK");
+			Assert.Contains("agendaList: list (4)", s[5]);
+			Assert.Contains("toolbar: title \"Agenda\"", s[7]);
+			Assert.DoesNotContain("loading_layout", s[7]);
+			Assert.Contains("Horários", s[7]);
+			Assert.DoesNotContain("agendaTitle", s[7]);
+		}
+
+		[Fact]
 		public void MapShowsPinsFiltersAndOpensEachLandmarkByItsType()
 		{
 			var opened = new[] { ("0", "tituloLabel: Castelo de Teldalia"), ("2", "name: Castelo ao pôr do sol"), ("3", "titleTextView: Casa da Lira"),

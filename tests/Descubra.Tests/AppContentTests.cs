@@ -135,6 +135,29 @@ namespace Descubra.Tests
 		}
 
 		[Fact]
+		public void ContentScreensLeftWhileLoadingLeaveNoLoadingIndicator()
+		{
+			var s = RunLeavingWhileLoading("tap Abrir menu", "tap Concelho", "tap História", "back", "wait 1500", "tap Abrir menu", "tap Voltar", "tap Informações", "back", "wait 1500",
+				"tap Abrir menu", "tap Freguesias", "tap Vale Sereno", "back", "wait 1500", "tap Abrir menu", "tap Voltar", "tap Destaques", "back", "wait 1500",
+				"tap Abrir menu", "tap Destaques", "wait 1500", "item highlightsList 0", "back", "wait 1500", "tap Abrir menu", "tap Alojamento", "tap Todas", "back", "wait 1500",
+				"tap Abrir menu", "tap Todas", "wait 1500", "item eateryListView 0", "back", "wait 1500",
+				"tap Abrir menu", "tap Voltar", "tap Comércio", "tap Todas", "wait 1500", "item ActivityList 0", "back", "wait 1500",
+				"tap Abrir menu", "tap Voltar", "tap Mapa", "wait 2000", "marker Castelo de Teldalia", "back", "wait 1500");
+			Has(s[5], "title \"Menu\"");
+			Has(s[26], "title \"Destaques\"", "highlightsList");
+			Has(s.Last(), "title \"Mapa\"");
+		}
+
+		[Fact]
+		public void InterestPointNotStoredShowsNothingWithoutANetwork()
+		{
+			var s = RunWith("--offline-network", "tap OK", "tap OK", "tap Abrir menu", "tap Mapa", "tap OK", "marker Castelo de Teldalia", "tap OK");
+			Has(s[7], "title \"Ponto de interesse\"");
+			Assert.DoesNotContain("loading_layout", s[7]);
+			Assert.DoesNotContain("tituloLabel", s[7]);
+		}
+
+		[Fact]
 		public void EmptyListsShowTheirMessage()
 		{
 			var s = Run("tap Abrir menu", "tap Atividades", "tap Monte Lira", "tap Abrir menu", "tap Voltar", "tap Comércio", "tap Monte Lira",

@@ -5,6 +5,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using ContentApi;
 using Xunit;
 
 namespace Descubra.Tests
@@ -36,6 +37,24 @@ namespace Descubra.Tests
 				Assert.Equal(lines.Length + 1, screens.Length);
 				return screens;
 			}
+		}
+
+		/// <summary>Runs the lines with a slow content server, so that each back leaves a screen that is still loading,
+		/// and checks that it was loading then and that nothing is loading once the waits let the loads end.</summary>
+		public string[] RunLeavingWhileLoading(params string[] lines)
+		{
+			ContentApiServer.DelayMs = 300;
+			string[] s;
+			try { s = RunWith("--idle-timeout 50", lines); }
+			finally { ContentApiServer.DelayMs = 0; }
+			for (int i = 0; i < lines.Length; i++)
+			{
+				if (lines[i] == "back")
+					Assert.Contains("loading_layout", s[i]);
+				if (lines[i].StartsWith("wait"))
+					Assert.DoesNotContain("loading_layout", s[i + 1]);
+			}
+			return s;
 		}
 	}
 }

@@ -72,6 +72,13 @@ namespace Descubra.Droid.Fragments
             // Uses the one-based month from today; the loop below turns each returned day number
             // into a date of that month.
             var agendaEventsSummariesDates = await dataManager.GetAgendaEventsDaysByMonthAsync(_currentYear, _currentMonth, SettingsManager.Language, dataSourcePolicy);
+
+            if (View == null)
+            {
+                AndroidUtils.ShowLoading(false);
+                return;
+            }
+
             var data = new List<DateTime>();
 
             foreach (var dateDay in agendaEventsSummariesDates)
@@ -145,8 +152,9 @@ namespace Descubra.Droid.Fragments
                     var dataSourcePolicy = Lorvolia.SD.Win8.Data.Enums.DataSourcePolicy.Any;
                     var events = await dataManager.GetAgendaEventsByDayAsync(now.Year, now.Month, now.Day, SettingsManager.Language, dataSourcePolicy);
 
-                    // A day without events does nothing except hide the loading indicator.
-                    if (events.Count == 0)
+                    // A day without events, or a screen left while loading, does nothing except hide
+                    // the loading indicator.
+                    if (View == null || events.Count == 0)
                     {
                         AndroidUtils.ShowLoading(false);
                         return;
@@ -168,9 +176,11 @@ namespace Descubra.Droid.Fragments
             }
             catch (Exception ex)
             {
-                // Any failure, including a bad date or a load error, is only written to the
-                // console, and the loading indicator may stay visible.
+                // A failure, such as a load error, is written to the console; the loading
+                // indicator is hidden and the user is told.
                 System.Console.WriteLine(ex.Message);
+                AndroidUtils.ShowLoading(false);
+                AndroidUtils.ShowTurnOnInternetDialog();
             }
         }
 
@@ -178,6 +188,8 @@ namespace Descubra.Droid.Fragments
         {
             // The spinner position is the zero-based month; requests below add 1.
             _currentMonth = e.Position;
+            var month = _currentMonth;
+            var year = _currentYear;
 
             var gridView = View.FindViewById<GridView>(Resource.Id.calendarGridView);
 
@@ -185,8 +197,24 @@ namespace Descubra.Droid.Fragments
             var dataSourcePolicy = Lorvolia.SD.Win8.Data.Enums.DataSourcePolicy.Any;
 
             AndroidUtils.ShowLoading(true);
-            var agendaEventsSummariesDates = await dataManager.GetAgendaEventsDaysByMonthAsync(_currentYear, _currentMonth + 1, SettingsManager.Language, dataSourcePolicy);
+            IList<int> agendaEventsSummariesDates = new List<int>();
+            try
+            {
+                agendaEventsSummariesDates = await dataManager.GetAgendaEventsDaysByMonthAsync(_currentYear, _currentMonth + 1, SettingsManager.Language, dataSourcePolicy);
+            }
+            catch (Exception)
+            {
+                // A failed load shows the month without event days, and the user is told.
+                AndroidUtils.ShowTurnOnInternetDialog();
+            }
             AndroidUtils.ShowLoading(false);
+
+            // Nothing is shown when the screen was left, or when a later selection loads another
+            // month.
+            if (View == null || month != _currentMonth || year != _currentYear)
+            {
+                return;
+            }
 
             var data = new List<DateTime>();
 
@@ -202,6 +230,8 @@ namespace Descubra.Droid.Fragments
         {
             // Inverts the year list: position 0 is three years before the current year.
             _currentYear = DateTime.Now.Year - 3 + e.Position;
+            var month = _currentMonth;
+            var year = _currentYear;
 
             var gridView = View.FindViewById<GridView>(Resource.Id.calendarGridView);
 
@@ -209,8 +239,24 @@ namespace Descubra.Droid.Fragments
             var dataSourcePolicy = Lorvolia.SD.Win8.Data.Enums.DataSourcePolicy.Any;
 
             AndroidUtils.ShowLoading(true);
-            var agendaEventsSummariesDates = await dataManager.GetAgendaEventsDaysByMonthAsync(_currentYear, _currentMonth + 1, SettingsManager.Language, dataSourcePolicy);
+            IList<int> agendaEventsSummariesDates = new List<int>();
+            try
+            {
+                agendaEventsSummariesDates = await dataManager.GetAgendaEventsDaysByMonthAsync(_currentYear, _currentMonth + 1, SettingsManager.Language, dataSourcePolicy);
+            }
+            catch (Exception)
+            {
+                // A failed load shows the month without event days, and the user is told.
+                AndroidUtils.ShowTurnOnInternetDialog();
+            }
             AndroidUtils.ShowLoading(false);
+
+            // Nothing is shown when the screen was left, or when a later selection loads another
+            // month.
+            if (View == null || month != _currentMonth || year != _currentYear)
+            {
+                return;
+            }
 
             var data = new List<DateTime>();
 

@@ -27,8 +27,8 @@ namespace Descubra.Droid.Fragments
         private AgendaEventDetail _agendaEventDetail;
 
         /// <summary>
-        /// The loading indicator turned on here is turned off only at the end of OnViewCreated,
-        /// after the event has loaded.
+        /// The loading indicator turned on here is turned off in OnViewCreated, once the event has
+        /// loaded or could not be.
         /// </summary>
         public override Android.Views.View OnCreateView(Android.Views.LayoutInflater p0, Android.Views.ViewGroup p1, Android.OS.Bundle p2)
         {
@@ -59,7 +59,22 @@ namespace Descubra.Droid.Fragments
 
             var dataManager = DataManagerFactory.Create<ContentDataManager>();
             var dataSourcePolicy = Lorvolia.SD.Win8.Data.Enums.DataSourcePolicy.Any;
-            _agendaEventDetail = await dataManager.GetAgendaEventAsync(_agendaEventId, SettingsManager.Language, dataSourcePolicy);
+            try
+            {
+                _agendaEventDetail = await dataManager.GetAgendaEventAsync(_agendaEventId, SettingsManager.Language, dataSourcePolicy);
+            }
+            catch (Exception)
+            {
+                AndroidUtils.ShowTurnOnInternetDialog();
+            }
+
+            // Nothing is shown when the screen was left or the event was not loaded (with nothing
+            // stored and no connection, it comes back empty, without images).
+            if (View == null || _agendaEventDetail == null || _agendaEventDetail.Images == null)
+            {
+                AndroidUtils.ShowLoading(false);
+                return;
+            }
 
             // The toolbar is set up after loading because it copies the event's share URL into
             // ActionBarManager.SHARE_URL.

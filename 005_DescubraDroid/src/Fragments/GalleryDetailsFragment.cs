@@ -48,8 +48,8 @@ namespace Descubra.Droid.Fragments
 		private IconsBarView _iconsBarView;
 		public override View OnCreateView(Android.Views.LayoutInflater p0, Android.Views.ViewGroup p1, Android.OS.Bundle p2)
 		{
-			// The loading indicator is cleared at the end of OnViewCreated only when every step
-			// there succeeds. A failure is caught and logged, and the indicator stays shown.
+			// The loading indicator is cleared at the end of OnViewCreated, or when the screen is
+			// left while loading or a failure there is caught.
 			AndroidUtils.ShowLoading (true);
 
 			this.Title = this.Resources.GetString (Resource.String.gallery);
@@ -105,6 +105,10 @@ namespace Descubra.Droid.Fragments
 
 			try {
 				this._galleryImageDetail = await DataManagerFactory.Create<ContentDataManager>().GetImageAsync (this._imageId, SettingsManager.Language, DataSourcePolicy.CacheOrLive);
+				if (this.View == null) {
+					AndroidUtils.ShowLoading (false);
+					return;
+				}
 								
 				// Sets SHARE_URL from the fetched detail, so it has to run after the await and not
 				// in OnCreateView.
@@ -152,6 +156,8 @@ namespace Descubra.Droid.Fragments
 
 			} catch (Exception ex) {
 				Console.WriteLine (ex.Message);
+				AndroidUtils.ShowLoading (false);
+				AndroidUtils.ShowTurnOnInternetDialog ();
 			}
 		}
 

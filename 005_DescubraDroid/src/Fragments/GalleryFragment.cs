@@ -84,6 +84,8 @@ namespace Descubra.Droid.Fragments
 				this.NoMoreItems = false;
 			}
 			
+			// The grid belongs to the view, so a recreated view looks it up again.
+			this._galleryGridView = null;
 			this.imageLayoutManager = new GridLayoutManager (this.Activity, 3);
 			var scrollListener = new XamarinRecyclerViewOnScrollListener(this.imageLayoutManager);
 			// The scroll listener can start a load while an earlier one is still awaiting. Each

@@ -62,6 +62,11 @@ namespace Descubra.Droid.Fragments
 
             // SetupToolbar must run after this await because it reads Highlight.ShareUrl.
             Highlight = await DataManagerFactory.Create<ContentDataManager>().GetHighlightAsync(HighlightId, SettingsManager.Language, DataSourcePolicy.Auto);
+            if (View == null)
+            {
+                AndroidUtils.ShowLoading(false);
+                return;
+            }
             SetupToolbar();
 
             // It is offline

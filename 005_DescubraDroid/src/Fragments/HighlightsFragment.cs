@@ -54,6 +54,12 @@ namespace Descubra.Droid.Fragments
             // loading indicator until data arrives.
             Highlights = await DataManagerFactory.Create<ContentDataManager>().GetHighlightsAsync(SettingsManager.Language, DataSourcePolicy.Auto);
 
+            if (View == null)
+            {
+                AndroidUtils.ShowLoading(false);
+                return;
+            }
+
             highlightsList = View.FindViewById<RecyclerView>(Resource.Id.highlightsList);
             TextView zeroLayout = View.FindViewById<TextView>(Resource.Id.zeroLayout);
             // With no highlights, the RecyclerView gets no layout manager or adapter and only the

@@ -69,6 +69,11 @@ namespace Descubra.Droid.Fragments
             // Unlike the county screens, this always fetches, so any Information set by the caller
             // beforehand is replaced.
             Information = await dataPathManager.GetInformationAsync(SettingsManager.Language, DataSourcePolicy.NetworkPriority);
+            if (View == null)
+            {
+                AndroidUtils.ShowLoading(false);
+                return;
+            }
             SetupToolbar();
             // Renders the rich-text description in black at the user's font size; video content
             // uses VideoLayout and the rest uses NonVideoLayout.

@@ -27,8 +27,8 @@ namespace Descubra.Droid.Fragments
 
         public override View OnCreateView(LayoutInflater p0, ViewGroup p1, Bundle p2)
         {
-            // The loading indicator is hidden only at the end of OnViewCreated, so it stays on
-            // until the inn is loaded and every control is filled.
+            // The loading indicator is hidden at the end of OnViewCreated, so it stays on until
+            // the inn is loaded and every control is filled.
             AndroidUtils.ShowLoading(true);
 
             Title = Resources.GetString(Resource.String.SCREEN_INNS_DETAILS_HEADER);
@@ -51,6 +51,12 @@ namespace Descubra.Droid.Fragments
             // SetupToolbar only run after it is loaded; the view may already be gone when the
             // await resumes.
             InnDetail = await dataManager.GetInnAsync(_parisheId, _innId, SettingsManager.Language, DataSourcePolicy.LocalOrRemote);
+
+            if (View == null)
+            {
+                AndroidUtils.ShowLoading(false);
+                return;
+            }
 
             SetupToolbar();
             

@@ -63,7 +63,21 @@ namespace Descubra.Droid.Fragments
             base.OnViewCreated(view, savedInstanceState);
 
             // SetupToolbar must run after this await because it reads InterestPoint.ShareUrl.
-            InterestPoint = await DataManagerFactory.Create<ContentDataManager>().GetInterestPointAsync(_interestPointId, SettingsManager.Language, DataSourcePolicy.Auto);
+            try
+            {
+                InterestPoint = await DataManagerFactory.Create<ContentDataManager>().GetInterestPointAsync(_interestPointId, SettingsManager.Language, DataSourcePolicy.Auto);
+            }
+            catch (System.Exception)
+            {
+                AndroidUtils.ShowTurnOnInternetDialog();
+            }
+            // Nothing is shown when the screen was left or the point was not loaded (with nothing
+            // stored and no connection, it comes back empty, without images).
+            if (View == null || InterestPoint == null || InterestPoint.Images == null)
+            {
+                AndroidUtils.ShowLoading(false);
+                return;
+            }
             SetupToolbar();
 
             TitleTextView.Text = InterestPoint.Title;

@@ -126,8 +126,8 @@ namespace Descubra.Droid.Fragments
 					tasks	= tasks.Where ((idx) => {return idx != null;}).ToArray ();
 					urls = urls.Where(u => u != null).ToList();
 
-                // Downloads run concurrently; one failed download makes this await throw and the
-                // pin bitmaps are not stored.
+                // Downloads run concurrently; a failed download gives no bitmap, so its landmarks
+                // keep the default marker.
                 await Task.WhenAll(tasks);
 
                 for (int j = 0; j < tasks.Length; j++)
@@ -135,6 +135,7 @@ namespace Descubra.Droid.Fragments
 					if(urls[j] != null)
 					{
                     var bitmap = await tasks[j];
+                    if (bitmap == null) continue;
                     // Scaled to the pixel size computed above; the original bitmap is not kept.
                     var scaledBitmap = Bitmap.CreateScaledBitmap(bitmap, pinWidth, pinHeight, false);
                     SimpleMapManagement.Instance.MarkersBitmaps.Add(urls[j], scaledBitmap);
@@ -155,7 +156,21 @@ namespace Descubra.Droid.Fragments
 			// A short pause before reading the map from the child fragment added in OnCreateView.
 			await Task.Delay (10);
 
+            if (View == null)
+            {
+                AndroidUtils.ShowLoading(false);
+                return;
+            }
+
             SetupMapIfNeeded();
+
+            // Without Play Services, or with the child map not ready yet, there is no map for the
+            // markers.
+            if (_map == null)
+            {
+                AndroidUtils.ShowLoading(false);
+                return;
+            }
 
             // _markers is indexed like _landmarks; marker i always belongs to landmark i.
             _markers = new Marker[_landmarks.Count];
@@ -196,10 +211,17 @@ namespace Descubra.Droid.Fragments
         {
             HttpClient httpClient = new HttpClient();
 
-            var imageBytes = await httpClient.GetByteArrayAsync(url);
-            var imageBytesArray = imageBytes; 
+            try
+            {
+                var imageBytes = await httpClient.GetByteArrayAsync(url);
+                var imageBytesArray = imageBytes;
 
-            return Android.Graphics.BitmapFactory.DecodeByteArray(imageBytesArray, 0, imageBytesArray.Length);
+                return Android.Graphics.BitmapFactory.DecodeByteArray(imageBytesArray, 0, imageBytesArray.Length);
+            }
+            catch (Exception)
+            {
+                return null;
+            }
         }
 
 		private void MapsFragment_Click (object sender, EventArgs e)

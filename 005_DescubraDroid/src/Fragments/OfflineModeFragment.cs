@@ -71,10 +71,18 @@ namespace Descubra.Droid.Fragments
                         if (Utils.AndroidUtils.IsNetworkConnected(Activity))
                         {
                             // Keeps the screen on only while the awaited download runs, so the
-                            // device does not sleep mid-transfer.
-                            Activity.Window.AddFlags(WindowManagerFlags.KeepScreenOn);
-                            await OfflineManager.UpdateContentAsync();
-                            Activity.Window.ClearFlags(WindowManagerFlags.KeepScreenOn);
+                            // device does not sleep mid-transfer; the window is kept, as the
+                            // screen may be left before the download ends.
+                            var window = Activity.Window;
+                            window.AddFlags(WindowManagerFlags.KeepScreenOn);
+                            try
+                            {
+                                await OfflineManager.UpdateContentAsync();
+                            }
+                            finally
+                            {
+                                window.ClearFlags(WindowManagerFlags.KeepScreenOn);
+                            }
                         }
                         else
                         {
@@ -160,9 +168,16 @@ namespace Descubra.Droid.Fragments
                 // Only download if it is online
                 if (Utils.AndroidUtils.IsNetworkConnected(Activity))
                 {
-                    Activity.Window.AddFlags(WindowManagerFlags.KeepScreenOn);
-                    await OfflineManager.UpdateContentAsync();
-                    Activity.Window.ClearFlags(WindowManagerFlags.KeepScreenOn);
+                    var window = Activity.Window;
+                    window.AddFlags(WindowManagerFlags.KeepScreenOn);
+                    try
+                    {
+                        await OfflineManager.UpdateContentAsync();
+                    }
+                    finally
+                    {
+                        window.ClearFlags(WindowManagerFlags.KeepScreenOn);
+                    }
                 }
                 else
                 {

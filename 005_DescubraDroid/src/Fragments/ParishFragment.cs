@@ -39,7 +39,19 @@ namespace Descubra.Droid.Fragments
         {
             base.OnViewCreated(view, savedInstanceState);
             var dataManager = DataManagerFactory.Create<ContentDataManager>();
-            this.Parish = await dataManager.GetParishAsync(this._parisheId, SettingsManager.Language, DataSourcePolicy.UseOnlineFirst);
+            try
+            {
+                this.Parish = await dataManager.GetParishAsync(this._parisheId, SettingsManager.Language, DataSourcePolicy.UseOnlineFirst);
+            }
+            catch (System.Exception)
+            {
+                AndroidUtils.ShowTurnOnInternetDialog();
+            }
+            if (this.View == null || this.Parish == null)
+            {
+                AndroidUtils.ShowLoading(false);
+                return;
+            }
             // This must run after the await, because SetupToolbar reads Parish.ShareUrl.
             this.SetupToolbar();
             

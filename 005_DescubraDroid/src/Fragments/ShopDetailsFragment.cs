@@ -69,6 +69,11 @@ namespace Descubra.Droid.Fragments
 
             var dataManager = Lorvolia.SD.PCL.Core.Management.DataManagerFactory.Create<ContentDataManager>();
             _shopDetail = await dataManager.GetShopAsync(_parisheId, _shopId, SettingsManager.Language);
+            if (View == null)
+            {
+                AndroidUtils.ShowLoading(false);
+                return;
+            }
             // Set once per load, so the share action points at this shop until another screen
             // overwrites it.
             ActionBarManager.SHARE_URL = _shopDetail.ShareUrl;

@@ -14,7 +14,8 @@ using System.Threading.Tasks;
 namespace Descubra.Droid.Fragments
 {
     /// <summary>
-    /// A full-screen sponsor slideshow that always ends by switching to the main screen.
+    /// A full-screen sponsor slideshow that ends by switching to the main screen, unless its view
+    /// is gone first.
     /// </summary>
     public class SponsorFragment : ExtFragment
     {
@@ -47,6 +48,11 @@ namespace Descubra.Droid.Fragments
                 {
                     Picasso.With(Android.App.Application.Context).Load(SponsorsManager.Instance.SponsorsQueue.Dequeue()).Into(this.View.FindViewById<ImageView>(Resource.Id.sponsorImage));
                     await Task.Delay(4000);
+                    // The fragment's view is gone, e.g. the app was closed during the slideshow.
+                    if (this.View == null)
+                    {
+                        return;
+                    }
                 }
 
                 ScreenManager.Instance.CurrentFragment.Activity.Window.AddFlags(WindowManagerFlags.ForceNotFullscreen);

@@ -116,8 +116,10 @@ namespace Descubra.Droid.UserControls
 
         void animator_AnimationEnd(object sender, System.EventArgs e)
         {
-            _animator.Update -= animator_Update;
-            _animator.AnimationEnd -= animator_AnimationEnd;
+            // The animator that ended, which a later one may have replaced in _animator.
+            var animator = (ValueAnimator)sender;
+            animator.Update -= animator_Update;
+            animator.AnimationEnd -= animator_AnimationEnd;
         }
 
         private void SetMarginTop(int margin)
