@@ -58,6 +58,8 @@ namespace Descubra.Droid.Fragments
 		private GridLayoutManager imageLayoutManager;
 		private RecyclerView _galleryGridView;
 
+		private bool _loadingMore;
+
 		public int PageNumber { get; set; }
 		public bool NoMoreItems { get; set; }
 
@@ -88,8 +90,8 @@ namespace Descubra.Droid.Fragments
 			this._galleryGridView = null;
 			this.imageLayoutManager = new GridLayoutManager (this.Activity, 3);
 			var scrollListener = new XamarinRecyclerViewOnScrollListener(this.imageLayoutManager);
-			// The scroll listener can start a load while an earlier one is still awaiting. Each
-			// call takes the next page number before its await.
+			// The scroll listener can fire while an earlier load is still awaiting; LoadMoreGallery
+			// then starts no other.
 			scrollListener.LoadMoreEvent += async (object sender, EventArgs e) => { 	
 				await this.LoadMoreGallery();
 				this.imageAdapter.NotifyDataSetChanged();
@@ -127,11 +129,13 @@ namespace Descubra.Droid.Fragments
 
 		/// <summary>
 		/// Pages start at 1, and the number is incremented even when the fetch returns nothing. A
-		/// null or empty page stops all further loading.
+		/// null or empty page stops all further loading. A call while a page loads does nothing.
 		/// </summary>
 		public async Task LoadMoreGallery() {
-			if (!this.NoMoreItems) {
+			if (!this.NoMoreItems && !this._loadingMore) {
+				this._loadingMore = true;
 				var newGallery = await DataManagerFactory.Create<ContentDataManager>().GetGalleryAsync (SettingsManager.Language, this.PageNumber++, DataSourcePolicy.CacheOrLive);
+				this._loadingMore = false;
 
 				if (newGallery == null || newGallery.Images == null || newGallery.Images.Count == 0) {
 					this.NoMoreItems = true;

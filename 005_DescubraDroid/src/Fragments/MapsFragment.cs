@@ -209,7 +209,7 @@ namespace Descubra.Droid.Fragments
 
         private async Task<Bitmap> GetBitmapAsync(string url)
         {
-            HttpClient httpClient = new HttpClient();
+            using HttpClient httpClient = new HttpClient();
 
             try
             {

@@ -80,8 +80,9 @@ namespace Descubra.Droid.Fragments
 				// result list.
 				searchLayoutManager = new LinearLayoutManager(Activity);
 				SearchList.SetLayoutManager (searchLayoutManager);
-				// divider line under items
-				SearchList.AddItemDecoration(new DividerItemDecoration (Activity));
+				// divider line under items, added with the first results only
+				if (searchAdapter == null)
+					SearchList.AddItemDecoration(new DividerItemDecoration (Activity));
 
 				// set adapter
 				searchAdapter = new SearchAdapter (_searchResultItems.ToList ());

@@ -60,7 +60,11 @@ namespace Descubra.Droid.Managers
             var tempPath = System.IO.Path.Combine(path, filename);
             if (new Java.IO.File(tempPath).Exists() == false)
             {
-                await new System.Net.WebClient().DownloadFileTaskAsync(url, tempPath);
+                // Downloaded under another name first, so a download that fails or is cut off
+                // leaves no broken file to be reused.
+                using var webClient = new System.Net.WebClient();
+                await webClient.DownloadFileTaskAsync(url, tempPath + ".part");
+                System.IO.File.Move(tempPath + ".part", tempPath);
             }
             
             Java.IO.File file = new Java.IO.File(tempPath);
