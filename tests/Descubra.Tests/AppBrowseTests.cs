@@ -107,6 +107,7 @@ namespace Descubra.Tests
 		public void BrowseScreensLeftWhileLoadingLeaveNoLoadingIndicator()
 		{
 			var s = RunLeavingWhileLoading("tap Abrir menu", "item left_drawer 2", "back", "wait 2000", "tap Abrir menu", "item left_drawer 3", "wait 1500", "item galleryGridView 0", "back", "wait 1500",
+				"tap Abrir menu", "item left_drawer 10", "back", "wait 1500", "tap Abrir menu", "item left_drawer 0", "type fragmentContentSearch_editText castelo", "back", "wait 1500",
 				"tap Abrir menu", "item left_drawer 10", "wait 1500", "item agendaList 1", "back", "wait 1500", "option button_agenda", "back", "wait 1500",
 				"option button_agenda", "wait 1500", "select monthSpinner " + Today.Month % 12, "back", "wait 1500",
 				"option button_agenda", "wait 1500", "item calendarGridView " + Cell(Today), "back", "wait 1500");

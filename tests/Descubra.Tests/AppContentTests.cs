@@ -141,7 +141,9 @@ namespace Descubra.Tests
 				"tap Abrir menu", "tap Freguesias", "tap Vale Sereno", "back", "wait 1500", "tap Abrir menu", "tap Voltar", "tap Destaques", "back", "wait 1500",
 				"tap Abrir menu", "tap Destaques", "wait 1500", "item highlightsList 0", "back", "wait 1500", "tap Abrir menu", "tap Alojamento", "tap Todas", "back", "wait 1500",
 				"tap Abrir menu", "tap Todas", "wait 1500", "item eateryListView 0", "back", "wait 1500",
-				"tap Abrir menu", "tap Voltar", "tap Comércio", "tap Todas", "wait 1500", "item ActivityList 0", "back", "wait 1500",
+				"tap Abrir menu", "tap Voltar", "tap Comércio", "tap Todas", "back", "wait 1500", "tap Abrir menu", "tap Todas", "wait 1500", "item ActivityList 0", "back", "wait 1500",
+				"tap Abrir menu", "tap Voltar", "tap Restauração", "tap Todas", "back", "wait 1500", "tap Abrir menu", "tap Todas", "wait 1500", "item eateryListView 0", "back", "wait 1500",
+				"tap Abrir menu", "tap Voltar", "tap Atividades", "tap Todas", "back", "wait 1500", "tap Abrir menu", "tap Todas", "wait 1500", "item ActivityList 0", "back", "wait 1500",
 				"tap Abrir menu", "tap Voltar", "tap Mapa", "wait 2000", "marker Castelo de Teldalia", "back", "wait 1500");
 			Has(s[5], "title \"Menu\"");
 			Has(s[26], "title \"Destaques\"", "highlightsList");
@@ -149,12 +151,18 @@ namespace Descubra.Tests
 		}
 
 		[Fact]
-		public void InterestPointNotStoredShowsNothingWithoutANetwork()
+		public void DetailsNotStoredShowNothingWithoutANetwork()
 		{
-			var s = RunWith("--offline-network", "tap OK", "tap OK", "tap Abrir menu", "tap Mapa", "tap OK", "marker Castelo de Teldalia", "tap OK");
+			Run("tap Abrir menu", "tap Alojamento", "tap Todas");
+			var s = RunWith("--offline-network", "tap OK", "tap OK", "tap Abrir menu", "tap Mapa", "tap OK", "marker Castelo de Teldalia", "tap OK",
+				"tap Abrir menu", "tap Alojamento", "tap Todas", "tap OK", "item eateryListView 0", "tap OK");
 			Has(s[7], "title \"Ponto de interesse\"");
 			Assert.DoesNotContain("loading_layout", s[7]);
 			Assert.DoesNotContain("tituloLabel", s[7]);
+			// An inn of the stored list, itself not stored
+			Has(s[13], "title \"Alojamento\"");
+			Assert.DoesNotContain("loading_layout", s[13]);
+			Assert.DoesNotContain("titleTextView", s[13]);
 		}
 
 		[Fact]

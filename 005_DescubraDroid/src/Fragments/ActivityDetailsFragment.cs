@@ -63,6 +63,13 @@ namespace Descubra.Droid.Fragments
 
             var dataManager = DataManagerFactory.Create<ContentDataManager>();
             _activityDetail = await dataManager.GetActivityAsync(_parisheId, _activityId, SettingsManager.Language);
+            // Nothing is shown when the screen was left or the activity was not loaded (with
+            // nothing stored and no connection, it comes back empty, without images).
+            if (View == null || _activityDetail.Images == null)
+            {
+                AndroidUtils.ShowLoading(false);
+                return;
+            }
 
             // Must run after the await because it reads _activityDetail.ShareUrl; calling it
             // earlier would throw.

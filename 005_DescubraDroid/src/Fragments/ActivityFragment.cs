@@ -58,6 +58,11 @@ namespace Descubra.Droid.Fragments
 
             var dataManager = DataManagerFactory.Create<ContentDataManager>();
             _activities = await dataManager.GetActivitiesAsync(_parisheId, SettingsManager.Language);
+            if (View == null)
+            {
+                AndroidUtils.ShowLoading(false);
+                return;
+            }
 
             activityList = view.FindViewById<RecyclerView>(Resource.Id.ActivityList);
             var tvEmpty = view.FindViewById<TextView>(Resource.Id.tvEmpty);

@@ -71,7 +71,16 @@ namespace Descubra.Droid.Fragments
 
             // Uses the one-based month from today; the loop below turns each returned day number
             // into a date of that month.
-            var agendaEventsSummariesDates = await dataManager.GetAgendaEventsDaysByMonthAsync(_currentYear, _currentMonth, SettingsManager.Language, dataSourcePolicy);
+            IList<int> agendaEventsSummariesDates = new List<int>();
+            try
+            {
+                agendaEventsSummariesDates = await dataManager.GetAgendaEventsDaysByMonthAsync(_currentYear, _currentMonth, SettingsManager.Language, dataSourcePolicy);
+            }
+            catch (Exception)
+            {
+                // A failed load shows the month without event days, and the user is told.
+                AndroidUtils.ShowTurnOnInternetDialog();
+            }
 
             if (View == null)
             {

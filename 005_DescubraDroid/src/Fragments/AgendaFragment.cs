@@ -56,6 +56,10 @@ namespace Descubra.Droid.Fragments
 			else {
 				this._agenda = await contentDataManager.GetAgendaEventsFromDayAsync(date.Year, date.Month, date.Day, SettingsManager.Language, DataSourcePolicy.CacheOrLive);
 			}
+			if (this.View == null) {
+				AndroidUtils.ShowLoading (false);
+				return;
+			}
 
 			var agendaList = this.View.FindViewById<ListView> (Resource.Id.agendaList);
 			var agendaText = this.View.FindViewById<TextView> (Resource.Id.emptyAgendaText);

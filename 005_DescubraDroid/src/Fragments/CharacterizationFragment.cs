@@ -75,6 +75,12 @@ namespace Descubra.Droid.Fragments
 		  if (County == null)
 				County = await dataPathManager.GetCountyAsync(SettingsManager.Language, DataSourcePolicy.NetworkPriority);
 
+			if (View == null)
+			{
+				AndroidUtils.ShowLoading(false);
+				return;
+			}
+
 			SetupToolbar();
 
 			RichTextUserControl.Init(County.Characterization, View.Context, DetailLinearLayout, Color.Black, SettingsManager.Fontsize, NonVideoLayout, VideoLayout);

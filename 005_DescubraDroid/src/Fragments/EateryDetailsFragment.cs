@@ -45,6 +45,13 @@ namespace Descubra.Droid.Fragments
             ActionBarManager.Instance.SetActionBarText(this.Title);
             var dataManager = DataManagerFactory.Create<ContentDataManager>();
             this._eateryDetail = await dataManager.GetEateryAsync(this._parisheId, this._eateryId, SettingsManager.Language, DataSourcePolicy.UseOnlineFirst);
+            // Nothing is shown when the screen was left or the eatery was not loaded (with nothing
+            // stored and no connection, it comes back empty, without images).
+            if (this.View == null || this._eateryDetail.Images == null)
+            {
+                AndroidUtils.ShowLoading(false);
+                return;
+            }
             // SHARE_URL is static and shared by all screens, so each screen must set its own link
             // before the share action runs.
             ActionBarManager.SHARE_URL = this._eateryDetail.ShareUrl;

@@ -50,6 +50,11 @@ namespace Descubra.Droid.Fragments
             this.SetupToolbar();
             var dataManager = DataManagerFactory.Create<ContentDataManager>();
             this._eateries = await dataManager.GetEateriesAsync(this._parisheId, SettingsManager.Language, DataSourcePolicy.UseOnlineFirst);
+            if (this.View == null)
+            {
+                AndroidUtils.ShowLoading(false);
+                return;
+            }
             this.eateryList = View.FindViewById<RecyclerView>(Resource.Id.eateryListView);
             var noRestTv = View.FindViewById<TextView>(Resource.Id.tv_no_eateries);
             // For an empty result, the RecyclerView is hidden and the text view shows the

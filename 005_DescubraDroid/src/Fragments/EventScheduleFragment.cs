@@ -68,6 +68,11 @@ namespace Descubra.Droid.Fragments
             var dataManager = DataManagerFactory.Create<ContentDataManager>();
             // The event is fetched only by id and language, without an area.
             AgendaEvent = await dataManager.GetAgendaEventAsync(AgendaEventId, SettingsManager.Language);
+            if (View == null)
+            {
+                Utils.AndroidUtils.ShowLoading(false);
+                return;
+            }
 
             var eventScheduleList = view.FindViewById<ListView>(Resource.Id.eventScheduleList);
 

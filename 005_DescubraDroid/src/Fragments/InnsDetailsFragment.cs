@@ -52,7 +52,9 @@ namespace Descubra.Droid.Fragments
             // await resumes.
             InnDetail = await dataManager.GetInnAsync(_parisheId, _innId, SettingsManager.Language, DataSourcePolicy.LocalOrRemote);
 
-            if (View == null)
+            // Nothing is shown when the screen was left or the inn was not loaded (with nothing
+            // stored and no connection, it comes back empty, without images).
+            if (View == null || InnDetail.Images == null)
             {
                 AndroidUtils.ShowLoading(false);
                 return;

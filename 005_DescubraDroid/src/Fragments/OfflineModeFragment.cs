@@ -79,6 +79,13 @@ namespace Descubra.Droid.Fragments
                             {
                                 await OfflineManager.UpdateContentAsync();
                             }
+                            catch (Exception)
+                            {
+                                // A download that fails, e.g. with the connection lost, ends as a
+                                // cancel does, and the user is told.
+                                OfflineManager.CancelUpdate();
+                                AndroidUtils.ShowTurnOnInternetDialog();
+                            }
                             finally
                             {
                                 window.ClearFlags(WindowManagerFlags.KeepScreenOn);
@@ -173,6 +180,11 @@ namespace Descubra.Droid.Fragments
                     try
                     {
                         await OfflineManager.UpdateContentAsync();
+                    }
+                    catch (Exception)
+                    {
+                        OfflineManager.CancelUpdate();
+                        AndroidUtils.ShowTurnOnInternetDialog();
                     }
                     finally
                     {

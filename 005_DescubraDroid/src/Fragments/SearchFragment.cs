@@ -75,6 +75,11 @@ namespace Descubra.Droid.Fragments
 				// The service query uses the current language setting, so results follow the
 				// language the user picked.
 				_searchResultItems = await service.SearchAsync(SearchEditText.Text, SettingsManager.Language);
+				if (View == null)
+				{
+					AndroidUtils.ShowLoading(false);
+					return;
+				}
 
 				// A new layout manager and adapter are set on every search, replacing the previous
 				// result list.

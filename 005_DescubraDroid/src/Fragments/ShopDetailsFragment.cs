@@ -69,7 +69,9 @@ namespace Descubra.Droid.Fragments
 
             var dataManager = Lorvolia.SD.PCL.Core.Management.DataManagerFactory.Create<ContentDataManager>();
             _shopDetail = await dataManager.GetShopAsync(_parisheId, _shopId, SettingsManager.Language);
-            if (View == null)
+            // Nothing is shown when the screen was left or the shop was not loaded (with nothing
+            // stored and no connection, it comes back empty, without images).
+            if (View == null || _shopDetail.Images == null)
             {
                 AndroidUtils.ShowLoading(false);
                 return;

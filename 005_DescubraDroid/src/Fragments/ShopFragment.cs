@@ -57,6 +57,11 @@ namespace Descubra.Droid.Fragments
 
             var dataManager = Lorvolia.SD.PCL.Core.Management.DataManagerFactory.Create<ContentDataManager>();
             _shopping = await dataManager.GetShoppingAsync(_parisheId, SettingsManager.Language);
+            if (View == null)
+            {
+                AndroidUtils.ShowLoading(false);
+                return;
+            }
 
             shopList = view.FindViewById<RecyclerView>(Resource.Id.ActivityList);
             var tvEmpty = view.FindViewById<TextView>(Resource.Id.tvEmpty);
