@@ -115,6 +115,12 @@ namespace Android.Media
 
         public void Start() => IsPlaying = true;
         public void Stop() => IsPlaying = false;
+
+        public void Release()
+        {
+            IsPlaying = false;
+            lock (Host.Players) Host.Players.Remove(this);
+        }
     }
 }
 

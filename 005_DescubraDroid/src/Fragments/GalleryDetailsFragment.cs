@@ -63,12 +63,15 @@ namespace Descubra.Droid.Fragments
 		}
 
 		/// <summary>
-		/// Only stops playback that is running. The player is not released here.
+		/// Stops playback that is running, then releases the player.
 		/// </summary>
 		public override void Dispose ()
 		{
 			if (this._mediaPlayer != null && this._mediaPlayer.IsPlaying) {
 				this._mediaPlayer.Stop ();
+			}
+			if (this._mediaPlayer != null) {
+				this._mediaPlayer.Release ();
 			}
 		}
 
@@ -164,8 +167,9 @@ namespace Descubra.Droid.Fragments
 		private void AudioButtonClicked(object sender, System.EventArgs e) {
 			
 			try {
-				// One button toggles playback. If nothing is playing, a new player is created and
-				// started. Otherwise the current one is stopped.
+				// One button toggles playback. If nothing is playing, the previous player is
+				// released and a new one is created and started. Otherwise the current one is
+				// stopped.
 				if (this._mediaPlayer == null || !this._mediaPlayer.IsPlaying) {
 					Android.Net.Uri uri;
 					if (OfflineManager.Instance.OfflineMode) {
@@ -178,6 +182,9 @@ namespace Descubra.Droid.Fragments
 						uri = Android.Net.Uri.Parse (this._galleryImageDetail.AudioFile);
 					}
 
+					if (this._mediaPlayer != null) {
+						this._mediaPlayer.Release ();
+					}
 					this._mediaPlayer = MediaPlayer.Create (this.View.Context, uri);
 					this._mediaPlayer.Start ();
 				}
