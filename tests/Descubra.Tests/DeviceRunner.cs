@@ -4,6 +4,8 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using ContentApi;
 using Xunit;
@@ -15,6 +17,9 @@ namespace Descubra.Tests
 		/// <summary>The device's data folder, kept across the runs of one test (preferences, offline copy).</summary>
 		public string DataDir => Path.Combine(Home, "device");
 
+		/// <summary>The content server the device reaches, when not the tests' own (HTTP_PROXY).</summary>
+		string _proxy;
+
 		/// <summary>Starts the app, types the lines and returns the screens: [0] at start, [i] after line i.</summary>
 		public string[] Run(params string[] lines) => RunWith("", lines);
 
@@ -24,6 +29,8 @@ namespace Descubra.Tests
 			var start = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
 			foreach (var a in new[] { Path.Combine(AppContext.BaseDirectory, "Device.dll"), "--data", DataDir }.Concat(options.Split(' ', StringSplitOptions.RemoveEmptyEntries)))
 				start.ArgumentList.Add(a);
+			if (_proxy != null)
+				start.Environment["HTTP_PROXY"] = _proxy;
 			using (var device = Process.Start(start))
 			{
 				var errors = device.StandardError.ReadToEndAsync();
@@ -37,6 +44,18 @@ namespace Descubra.Tests
 				Assert.Equal(lines.Length + 1, screens.Length);
 				return screens;
 			}
+		}
+
+		/// <summary>Runs the lines with the content server on a closed port, so that every content request is refused
+		/// while the device still reports a network connection.</summary>
+		public string[] RunRefused(params string[] lines)
+		{
+			var probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			_proxy = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			try { return Run(lines); }
+			finally { _proxy = null; }
 		}
 
 		/// <summary>Runs the lines with a slow content server, so that each back leaves a screen that is still loading,

@@ -62,10 +62,17 @@ namespace Descubra.Droid.Fragments
             base.OnViewCreated(view, savedInstanceState);
 
             var dataManager = DataManagerFactory.Create<ContentDataManager>();
-            _activityDetail = await dataManager.GetActivityAsync(_parisheId, _activityId, SettingsManager.Language);
+            try
+            {
+                _activityDetail = await dataManager.GetActivityAsync(_parisheId, _activityId, SettingsManager.Language);
+            }
+            catch (System.Exception)
+            {
+                AndroidUtils.ShowTurnOnInternetDialog();
+            }
             // Nothing is shown when the screen was left or the activity was not loaded (with
             // nothing stored and no connection, it comes back empty, without images).
-            if (View == null || _activityDetail.Images == null)
+            if (View == null || _activityDetail == null || _activityDetail.Images == null)
             {
                 AndroidUtils.ShowLoading(false);
                 return;

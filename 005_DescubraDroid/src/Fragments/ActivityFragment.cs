@@ -57,8 +57,15 @@ namespace Descubra.Droid.Fragments
             SetupToolbar();
 
             var dataManager = DataManagerFactory.Create<ContentDataManager>();
-            _activities = await dataManager.GetActivitiesAsync(_parisheId, SettingsManager.Language);
-            if (View == null)
+            try
+            {
+                _activities = await dataManager.GetActivitiesAsync(_parisheId, SettingsManager.Language);
+            }
+            catch (Exception)
+            {
+                AndroidUtils.ShowTurnOnInternetDialog();
+            }
+            if (View == null || _activities == null)
             {
                 AndroidUtils.ShowLoading(false);
                 return;
@@ -68,7 +75,7 @@ namespace Descubra.Droid.Fragments
             var tvEmpty = view.FindViewById<TextView>(Resource.Id.tvEmpty);
 
             // With no activities the list is hidden and a localized "no information" message is
-            // shown; a null result would throw here.
+            // shown; a null result has already returned above.
             if (_activities.Count > 0)
             {
                 activityLayoutManager = new LinearLayoutManager(Activity);

@@ -49,14 +49,19 @@ namespace Descubra.Droid.Fragments
 			// With a chosen day, only that day's events are loaded. Without one, events from today
 			// onward are loaded. Both calls use the local clock's date.
 			var date = DateTime.Now;
-			if (this._date != null) {
-				date = (DateTime)this._date;
-				this._agenda = await contentDataManager.GetAgendaEventsByDayAsync (date.Year, date.Month, date.Day, SettingsManager.Language, DataSourcePolicy.CacheOrLive);
+			try {
+				if (this._date != null) {
+					date = (DateTime)this._date;
+					this._agenda = await contentDataManager.GetAgendaEventsByDayAsync (date.Year, date.Month, date.Day, SettingsManager.Language, DataSourcePolicy.CacheOrLive);
+				}
+				else {
+					this._agenda = await contentDataManager.GetAgendaEventsFromDayAsync(date.Year, date.Month, date.Day, SettingsManager.Language, DataSourcePolicy.CacheOrLive);
+				}
 			}
-			else {
-				this._agenda = await contentDataManager.GetAgendaEventsFromDayAsync(date.Year, date.Month, date.Day, SettingsManager.Language, DataSourcePolicy.CacheOrLive);
+			catch (Exception) {
+				AndroidUtils.ShowTurnOnInternetDialog ();
 			}
-			if (this.View == null) {
+			if (this.View == null || this._agenda == null) {
 				AndroidUtils.ShowLoading (false);
 				return;
 			}
@@ -65,7 +70,7 @@ namespace Descubra.Droid.Fragments
 			var agendaText = this.View.FindViewById<TextView> (Resource.Id.emptyAgendaText);
 
 			// An empty result hides the list and shows the empty message instead. A null result
-			// would throw here, because nothing catches it.
+			// has already returned above.
 			if (this._agenda.Count > 0) {
 				agendaList.ItemClick += new System.EventHandler<AdapterView.ItemClickEventArgs> (this.AgendaListView_ItemClick);
 				agendaList.Adapter = new AgendaAdapter (this, this._agenda.ToList(), this.Resources);

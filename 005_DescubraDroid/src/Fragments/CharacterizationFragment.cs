@@ -73,9 +73,18 @@ namespace Descubra.Droid.Fragments
 		  // A County set by the caller before the fragment is shown skips the fetch; otherwise it
 		  // is loaded with the network tried first.
 		  if (County == null)
-				County = await dataPathManager.GetCountyAsync(SettingsManager.Language, DataSourcePolicy.NetworkPriority);
+			{
+				try
+				{
+					County = await dataPathManager.GetCountyAsync(SettingsManager.Language, DataSourcePolicy.NetworkPriority);
+				}
+				catch (Exception)
+				{
+					AndroidUtils.ShowTurnOnInternetDialog();
+				}
+			}
 
-			if (View == null)
+			if (View == null || County == null)
 			{
 				AndroidUtils.ShowLoading(false);
 				return;

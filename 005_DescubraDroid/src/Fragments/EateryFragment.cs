@@ -49,8 +49,15 @@ namespace Descubra.Droid.Fragments
             // data loads.
             this.SetupToolbar();
             var dataManager = DataManagerFactory.Create<ContentDataManager>();
-            this._eateries = await dataManager.GetEateriesAsync(this._parisheId, SettingsManager.Language, DataSourcePolicy.UseOnlineFirst);
-            if (this.View == null)
+            try
+            {
+                this._eateries = await dataManager.GetEateriesAsync(this._parisheId, SettingsManager.Language, DataSourcePolicy.UseOnlineFirst);
+            }
+            catch (System.Exception)
+            {
+                AndroidUtils.ShowTurnOnInternetDialog();
+            }
+            if (this.View == null || this._eateries == null)
             {
                 AndroidUtils.ShowLoading(false);
                 return;

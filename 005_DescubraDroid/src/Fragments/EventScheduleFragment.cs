@@ -67,8 +67,15 @@ namespace Descubra.Droid.Fragments
 
             var dataManager = DataManagerFactory.Create<ContentDataManager>();
             // The event is fetched only by id and language, without an area.
-            AgendaEvent = await dataManager.GetAgendaEventAsync(AgendaEventId, SettingsManager.Language);
-            if (View == null)
+            try
+            {
+                AgendaEvent = await dataManager.GetAgendaEventAsync(AgendaEventId, SettingsManager.Language);
+            }
+            catch (System.Exception)
+            {
+                Utils.AndroidUtils.ShowTurnOnInternetDialog();
+            }
+            if (View == null || AgendaEvent == null)
             {
                 Utils.AndroidUtils.ShowLoading(false);
                 return;

@@ -129,12 +129,19 @@ namespace Descubra.Droid.Fragments
 
 		/// <summary>
 		/// Pages start at 1, and the number is incremented even when the fetch returns nothing. A
-		/// null or empty page stops all further loading. A call while a page loads does nothing.
+		/// null or empty page, or a failed fetch, stops all further loading. A call while a page
+		/// loads does nothing.
 		/// </summary>
 		public async Task LoadMoreGallery() {
 			if (!this.NoMoreItems && !this._loadingMore) {
 				this._loadingMore = true;
-				var newGallery = await DataManagerFactory.Create<ContentDataManager>().GetGalleryAsync (SettingsManager.Language, this.PageNumber++, DataSourcePolicy.CacheOrLive);
+				Descubra.Data.Domain.Gallery newGallery = null;
+				try {
+					newGallery = await DataManagerFactory.Create<ContentDataManager>().GetGalleryAsync (SettingsManager.Language, this.PageNumber++, DataSourcePolicy.CacheOrLive);
+				}
+				catch (Exception) {
+					AndroidUtils.ShowTurnOnInternetDialog ();
+				}
 				this._loadingMore = false;
 
 				if (newGallery == null || newGallery.Images == null || newGallery.Images.Count == 0) {

@@ -61,8 +61,15 @@ namespace Descubra.Droid.Fragments
             SeeMoreLayout.Visibility = ViewStates.Gone;
 
             // SetupToolbar must run after this await because it reads Highlight.ShareUrl.
-            Highlight = await DataManagerFactory.Create<ContentDataManager>().GetHighlightAsync(HighlightId, SettingsManager.Language, DataSourcePolicy.Auto);
-            if (View == null)
+            try
+            {
+                Highlight = await DataManagerFactory.Create<ContentDataManager>().GetHighlightAsync(HighlightId, SettingsManager.Language, DataSourcePolicy.Auto);
+            }
+            catch (Exception)
+            {
+                AndroidUtils.ShowTurnOnInternetDialog();
+            }
+            if (View == null || Highlight == null)
             {
                 AndroidUtils.ShowLoading(false);
                 return;

@@ -52,9 +52,16 @@ namespace Descubra.Droid.Fragments
 
             // The list and its views are set up after this await, so the screen stays on the
             // loading indicator until data arrives.
-            Highlights = await DataManagerFactory.Create<ContentDataManager>().GetHighlightsAsync(SettingsManager.Language, DataSourcePolicy.Auto);
+            try
+            {
+                Highlights = await DataManagerFactory.Create<ContentDataManager>().GetHighlightsAsync(SettingsManager.Language, DataSourcePolicy.Auto);
+            }
+            catch (Exception)
+            {
+                AndroidUtils.ShowTurnOnInternetDialog();
+            }
 
-            if (View == null)
+            if (View == null || Highlights == null)
             {
                 AndroidUtils.ShowLoading(false);
                 return;

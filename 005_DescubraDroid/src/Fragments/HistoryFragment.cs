@@ -70,9 +70,18 @@ namespace Descubra.Droid.Fragments
 			// A County passed in by the caller is reused; otherwise it is fetched with the network
 			// tried first.
 			if (County == null)
-				County = await dataPathManager.GetCountyAsync(SettingsManager.Language, DataSourcePolicy.NetworkPriority);
+			{
+				try
+				{
+					County = await dataPathManager.GetCountyAsync(SettingsManager.Language, DataSourcePolicy.NetworkPriority);
+				}
+				catch (Exception)
+				{
+					AndroidUtils.ShowTurnOnInternetDialog();
+				}
+			}
 
-			if (View == null)
+			if (View == null || County == null)
 			{
 				AndroidUtils.ShowLoading(false);
 				return;

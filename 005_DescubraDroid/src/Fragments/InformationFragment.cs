@@ -68,8 +68,15 @@ namespace Descubra.Droid.Fragments
             var dataPathManager = DataManagerFactory.Create<ContentDataManager>();
             // Unlike the county screens, this always fetches, so any Information set by the caller
             // beforehand is replaced.
-            Information = await dataPathManager.GetInformationAsync(SettingsManager.Language, DataSourcePolicy.NetworkPriority);
-            if (View == null)
+            try
+            {
+                Information = await dataPathManager.GetInformationAsync(SettingsManager.Language, DataSourcePolicy.NetworkPriority);
+            }
+            catch (Exception)
+            {
+                AndroidUtils.ShowTurnOnInternetDialog();
+            }
+            if (View == null || Information == null)
             {
                 AndroidUtils.ShowLoading(false);
                 return;

@@ -50,11 +50,18 @@ namespace Descubra.Droid.Fragments
             // InnDetail stays null until this await completes, so the button handlers and
             // SetupToolbar only run after it is loaded; the view may already be gone when the
             // await resumes.
-            InnDetail = await dataManager.GetInnAsync(_parisheId, _innId, SettingsManager.Language, DataSourcePolicy.LocalOrRemote);
+            try
+            {
+                InnDetail = await dataManager.GetInnAsync(_parisheId, _innId, SettingsManager.Language, DataSourcePolicy.LocalOrRemote);
+            }
+            catch (Exception)
+            {
+                AndroidUtils.ShowTurnOnInternetDialog();
+            }
 
             // Nothing is shown when the screen was left or the inn was not loaded (with nothing
             // stored and no connection, it comes back empty, without images).
-            if (View == null || InnDetail.Images == null)
+            if (View == null || InnDetail == null || InnDetail.Images == null)
             {
                 AndroidUtils.ShowLoading(false);
                 return;

@@ -49,8 +49,15 @@ namespace Descubra.Droid.Fragments
             this.SetupToolbar();
 
             var dataManager = DataManagerFactory.Create<ContentDataManager>();
-            this._inns = await dataManager.GetInnsAsync(this._parisheId, SettingsManager.Language, DataSourcePolicy.UseOnlineFirst);
-            if (this.View == null)
+            try
+            {
+                this._inns = await dataManager.GetInnsAsync(this._parisheId, SettingsManager.Language, DataSourcePolicy.UseOnlineFirst);
+            }
+            catch (System.Exception)
+            {
+                AndroidUtils.ShowTurnOnInternetDialog();
+            }
+            if (this.View == null || this._inns == null)
             {
                 AndroidUtils.ShowLoading(false);
                 return;

@@ -100,7 +100,16 @@ namespace Descubra.Droid.Fragments
             // the cached lists.
             if (SimpleMapManagement.Instance.Landmarks == null)
             {
-                SimpleMapManagement.Instance.Landmarks = (await contentService.GetLandmarksAsync(SettingsManager.Language)).ToList();
+                try
+                {
+                    SimpleMapManagement.Instance.Landmarks = (await contentService.GetLandmarksAsync(SettingsManager.Language)).ToList();
+                }
+                catch (Exception)
+                {
+                    AndroidUtils.ShowTurnOnInternetDialog();
+                    AndroidUtils.ShowLoading(false);
+                    return;
+                }
 
                 // Each distinct icon URL is downloaded once, even when many landmarks share it.
                 var urls = SimpleMapManagement.Instance.Landmarks.Select(l => l.PinIcon).Distinct().ToList();
@@ -148,7 +157,14 @@ namespace Descubra.Droid.Fragments
 
             if (SimpleMapManagement.Instance.Filters == null)
             {
-                SimpleMapManagement.Instance.Filters = (await contentService.GetMapFiltersAsync(SettingsManager.Language)).ToList();
+                try
+                {
+                    SimpleMapManagement.Instance.Filters = (await contentService.GetMapFiltersAsync(SettingsManager.Language)).ToList();
+                }
+                catch (Exception)
+                {
+                    AndroidUtils.ShowTurnOnInternetDialog();
+                }
             }
 
             _filters = SimpleMapManagement.Instance.Filters;
@@ -156,7 +172,7 @@ namespace Descubra.Droid.Fragments
 			// A short pause before reading the map from the child fragment added in OnCreateView.
 			await Task.Delay (10);
 
-            if (View == null)
+            if (View == null || _filters == null)
             {
                 AndroidUtils.ShowLoading(false);
                 return;

@@ -74,8 +74,15 @@ namespace Descubra.Droid.Fragments
 
 				// The service query uses the current language setting, so results follow the
 				// language the user picked.
-				_searchResultItems = await service.SearchAsync(SearchEditText.Text, SettingsManager.Language);
-				if (View == null)
+				try
+				{
+					_searchResultItems = await service.SearchAsync(SearchEditText.Text, SettingsManager.Language);
+				}
+				catch (Exception)
+				{
+					AndroidUtils.ShowTurnOnInternetDialog();
+				}
+				if (View == null || _searchResultItems == null)
 				{
 					AndroidUtils.ShowLoading(false);
 					return;

@@ -56,8 +56,15 @@ namespace Descubra.Droid.Fragments
             SetupToolbar();
 
             var dataManager = Lorvolia.SD.PCL.Core.Management.DataManagerFactory.Create<ContentDataManager>();
-            _shopping = await dataManager.GetShoppingAsync(_parisheId, SettingsManager.Language);
-            if (View == null)
+            try
+            {
+                _shopping = await dataManager.GetShoppingAsync(_parisheId, SettingsManager.Language);
+            }
+            catch (Exception)
+            {
+                AndroidUtils.ShowTurnOnInternetDialog();
+            }
+            if (View == null || _shopping == null)
             {
                 AndroidUtils.ShowLoading(false);
                 return;
@@ -67,7 +74,7 @@ namespace Descubra.Droid.Fragments
             var tvEmpty = view.FindViewById<TextView>(Resource.Id.tvEmpty);
 
             // An empty result hides the list and shows the "no information" text instead; a null
-            // result would throw here.
+            // result has already returned above.
             if (_shopping.Count > 0)
             {
                 shopLayoutManager = new LinearLayoutManager(Activity);
