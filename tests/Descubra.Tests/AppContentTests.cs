@@ -172,13 +172,14 @@ namespace Descubra.Tests
 			Run("tap Abrir menu", "item left_drawer 6", "tap Todas");
 			var s = RunRefused("tap Abrir menu", "item left_drawer 1", "tap OK", "tap Abrir menu", "item left_drawer 3", "tap OK", "tap Abrir menu", "item left_drawer 4",
 				"tap História", "tap OK", "tap Abrir menu", "tap Voltar", "item left_drawer 6", "tap Todas", "item eateryListView 0", "tap OK",
-				"tap Abrir menu", "tap Voltar", "item left_drawer 10", "tap OK");
+				"tap Abrir menu", "tap Voltar", "item left_drawer 10", "tap OK", "tap Abrir menu", "item left_drawer 12", "item left_drawer 1", "select languageSpinner 1");
 			Has(s[2], "title \"Destaques\"");
 			Has(s[5], "title \"Galeria\"");
 			Has(s[9], "title \"História\"");
 			Assert.Contains("eateryListView: list (3)", s[14]);
 			Has(s[19], "title \"Agenda\"");
-			foreach (var screen in new[] { s[2], s[5], s[9], s[15], s[19] })
+			Has(s[24], "title \"Language\"");
+			foreach (var screen in new[] { s[2], s[5], s[9], s[15], s[19], s[24] })
 			{
 				Has(screen, "dialog: É necessário estar ligado a internet");
 				Assert.DoesNotContain("loading_layout", screen);

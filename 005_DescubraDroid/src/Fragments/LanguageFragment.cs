@@ -95,9 +95,17 @@ namespace Descubra.Droid.Fragments
                 var parishesTask = dataManager.GetParishesAsync(SettingsManager.Language, dataSourcePolicy);
                 var dynamicMenuItemsTask = dataManager.GetMenuAsync(SettingsManager.Language, dataSourcePolicy);
 
-                MenuManager.Instance.SocialNetworks = await socialNetworksTask;
-                MenuManager.Instance.Parishes = await parishesTask;
-                MenuManager.Instance.DynamicMenuItems = await dynamicMenuItemsTask;
+                try
+                {
+                    MenuManager.Instance.SocialNetworks = await socialNetworksTask;
+                    MenuManager.Instance.Parishes = await parishesTask;
+                    MenuManager.Instance.DynamicMenuItems = await dynamicMenuItemsTask;
+                }
+                catch (Exception)
+                {
+                    // A failed load keeps the menus as they were, and the user is told.
+                    AndroidUtils.ShowTurnOnInternetDialog();
+                }
 
                 // Map caches are cleared so they are reloaded in the new language.
                 SimpleMapManagement.Instance.Landmarks = null;
