@@ -6,7 +6,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
@@ -132,10 +131,7 @@ namespace Descubra.Tests
 			Assert.Equal(MenuItemType.Shopping, (await s.GetMenuAsync())[0].Type);
 			// A network failure reaches the caller as itself.
 			var proxy = HttpClient.DefaultProxy;
-			var closed = new TcpListener(IPAddress.Loopback, 0);
-			closed.Start();
-			HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + ((IPEndPoint)closed.LocalEndpoint).Port);
-			closed.Stop();
+			HttpClient.DefaultProxy = new WebProxy(ClosedPortUrl());
 			try { await Assert.ThrowsAsync<HttpRequestException>(() => s.GetCountyAsync()); }
 			finally { HttpClient.DefaultProxy = proxy; }
 		}

@@ -4,8 +4,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using ContentApi;
 using Xunit;
@@ -50,10 +48,7 @@ namespace Descubra.Tests
 		/// while the device still reports a network connection.</summary>
 		public string[] RunRefused(params string[] lines)
 		{
-			var probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			_proxy = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port;
-			probe.Stop();
+			_proxy = ClosedPortUrl();
 			try { return Run(lines); }
 			finally { _proxy = null; }
 		}

@@ -2,6 +2,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Runtime.CompilerServices;
 using Descubra.Core.Managers;
 using Lorvolia.SD.PCL.Utils.Web;
@@ -32,6 +34,16 @@ namespace Descubra.Tests
 		public TestEnvironment()
 		{
 			UseStorage(Home);
+		}
+
+		/// <summary>A loopback URL on a port that nothing listens on, so that requests to it are refused.</summary>
+		public static string ClosedPortUrl()
+		{
+			var probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			var url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			return url;
 		}
 
 		// PCLStorage's local storage is SpecialFolder.Personal: on Linux $XDG_DOCUMENTS_DIR, else $HOME/Documents.

@@ -62,14 +62,7 @@ namespace Descubra.Droid.Fragments
             base.OnViewCreated(view, savedInstanceState);
 
             var dataManager = DataManagerFactory.Create<ContentDataManager>();
-            try
-            {
-                _activityDetail = await dataManager.GetActivityAsync(_parisheId, _activityId, SettingsManager.Language);
-            }
-            catch (System.Exception)
-            {
-                AndroidUtils.ShowTurnOnInternetDialog();
-            }
+            _activityDetail = await LoadAsync(dataManager.GetActivityAsync(_parisheId, _activityId, SettingsManager.Language));
             // Nothing is shown when the screen was left or the activity was not loaded (with
             // nothing stored and no connection, it comes back empty, without images).
             if (View == null || _activityDetail == null || _activityDetail.Images == null)

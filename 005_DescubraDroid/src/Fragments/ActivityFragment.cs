@@ -57,14 +57,7 @@ namespace Descubra.Droid.Fragments
             SetupToolbar();
 
             var dataManager = DataManagerFactory.Create<ContentDataManager>();
-            try
-            {
-                _activities = await dataManager.GetActivitiesAsync(_parisheId, SettingsManager.Language);
-            }
-            catch (Exception)
-            {
-                AndroidUtils.ShowTurnOnInternetDialog();
-            }
+            _activities = await LoadAsync(dataManager.GetActivitiesAsync(_parisheId, SettingsManager.Language));
             if (View == null || _activities == null)
             {
                 AndroidUtils.ShowLoading(false);

@@ -71,16 +71,8 @@ namespace Descubra.Droid.Fragments
 
             // Uses the one-based month from today; the loop below turns each returned day number
             // into a date of that month.
-            IList<int> agendaEventsSummariesDates = new List<int>();
-            try
-            {
-                agendaEventsSummariesDates = await dataManager.GetAgendaEventsDaysByMonthAsync(_currentYear, _currentMonth, SettingsManager.Language, dataSourcePolicy);
-            }
-            catch (Exception)
-            {
-                // A failed load shows the month without event days, and the user is told.
-                AndroidUtils.ShowTurnOnInternetDialog();
-            }
+            // A failed load shows the month without event days.
+            var agendaEventsSummariesDates = await LoadAsync(dataManager.GetAgendaEventsDaysByMonthAsync(_currentYear, _currentMonth, SettingsManager.Language, dataSourcePolicy)) ?? new List<int>();
 
             if (View == null)
             {
@@ -206,16 +198,8 @@ namespace Descubra.Droid.Fragments
             var dataSourcePolicy = Lorvolia.SD.Win8.Data.Enums.DataSourcePolicy.Any;
 
             AndroidUtils.ShowLoading(true);
-            IList<int> agendaEventsSummariesDates = new List<int>();
-            try
-            {
-                agendaEventsSummariesDates = await dataManager.GetAgendaEventsDaysByMonthAsync(_currentYear, _currentMonth + 1, SettingsManager.Language, dataSourcePolicy);
-            }
-            catch (Exception)
-            {
-                // A failed load shows the month without event days, and the user is told.
-                AndroidUtils.ShowTurnOnInternetDialog();
-            }
+            // A failed load shows the month without event days.
+            var agendaEventsSummariesDates = await LoadAsync(dataManager.GetAgendaEventsDaysByMonthAsync(_currentYear, _currentMonth + 1, SettingsManager.Language, dataSourcePolicy)) ?? new List<int>();
             AndroidUtils.ShowLoading(false);
 
             // Nothing is shown when the screen was left, or when a later selection loads another
@@ -248,16 +232,8 @@ namespace Descubra.Droid.Fragments
             var dataSourcePolicy = Lorvolia.SD.Win8.Data.Enums.DataSourcePolicy.Any;
 
             AndroidUtils.ShowLoading(true);
-            IList<int> agendaEventsSummariesDates = new List<int>();
-            try
-            {
-                agendaEventsSummariesDates = await dataManager.GetAgendaEventsDaysByMonthAsync(_currentYear, _currentMonth + 1, SettingsManager.Language, dataSourcePolicy);
-            }
-            catch (Exception)
-            {
-                // A failed load shows the month without event days, and the user is told.
-                AndroidUtils.ShowTurnOnInternetDialog();
-            }
+            // A failed load shows the month without event days.
+            var agendaEventsSummariesDates = await LoadAsync(dataManager.GetAgendaEventsDaysByMonthAsync(_currentYear, _currentMonth + 1, SettingsManager.Language, dataSourcePolicy)) ?? new List<int>();
             AndroidUtils.ShowLoading(false);
 
             // Nothing is shown when the screen was left, or when a later selection loads another

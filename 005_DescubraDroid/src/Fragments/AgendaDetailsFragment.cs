@@ -59,14 +59,7 @@ namespace Descubra.Droid.Fragments
 
             var dataManager = DataManagerFactory.Create<ContentDataManager>();
             var dataSourcePolicy = Lorvolia.SD.Win8.Data.Enums.DataSourcePolicy.Any;
-            try
-            {
-                _agendaEventDetail = await dataManager.GetAgendaEventAsync(_agendaEventId, SettingsManager.Language, dataSourcePolicy);
-            }
-            catch (Exception)
-            {
-                AndroidUtils.ShowTurnOnInternetDialog();
-            }
+            _agendaEventDetail = await LoadAsync(dataManager.GetAgendaEventAsync(_agendaEventId, SettingsManager.Language, dataSourcePolicy));
 
             // Nothing is shown when the screen was left or the event was not loaded (with nothing
             // stored and no connection, it comes back empty, without images).

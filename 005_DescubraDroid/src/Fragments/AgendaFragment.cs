@@ -49,17 +49,12 @@ namespace Descubra.Droid.Fragments
 			// With a chosen day, only that day's events are loaded. Without one, events from today
 			// onward are loaded. Both calls use the local clock's date.
 			var date = DateTime.Now;
-			try {
-				if (this._date != null) {
-					date = (DateTime)this._date;
-					this._agenda = await contentDataManager.GetAgendaEventsByDayAsync (date.Year, date.Month, date.Day, SettingsManager.Language, DataSourcePolicy.CacheOrLive);
-				}
-				else {
-					this._agenda = await contentDataManager.GetAgendaEventsFromDayAsync(date.Year, date.Month, date.Day, SettingsManager.Language, DataSourcePolicy.CacheOrLive);
-				}
+			if (this._date != null) {
+				date = (DateTime)this._date;
+				this._agenda = await LoadAsync (contentDataManager.GetAgendaEventsByDayAsync (date.Year, date.Month, date.Day, SettingsManager.Language, DataSourcePolicy.CacheOrLive));
 			}
-			catch (Exception) {
-				AndroidUtils.ShowTurnOnInternetDialog ();
+			else {
+				this._agenda = await LoadAsync (contentDataManager.GetAgendaEventsFromDayAsync(date.Year, date.Month, date.Day, SettingsManager.Language, DataSourcePolicy.CacheOrLive));
 			}
 			if (this.View == null || this._agenda == null) {
 				AndroidUtils.ShowLoading (false);

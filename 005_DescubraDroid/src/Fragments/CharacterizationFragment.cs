@@ -73,16 +73,7 @@ namespace Descubra.Droid.Fragments
 		  // A County set by the caller before the fragment is shown skips the fetch; otherwise it
 		  // is loaded with the network tried first.
 		  if (County == null)
-			{
-				try
-				{
-					County = await dataPathManager.GetCountyAsync(SettingsManager.Language, DataSourcePolicy.NetworkPriority);
-				}
-				catch (Exception)
-				{
-					AndroidUtils.ShowTurnOnInternetDialog();
-				}
-			}
+				County = await LoadAsync(dataPathManager.GetCountyAsync(SettingsManager.Language, DataSourcePolicy.NetworkPriority));
 
 			if (View == null || County == null)
 			{

@@ -44,14 +44,7 @@ namespace Descubra.Droid.Fragments
             this.Title = this.Resources.GetString(Resource.String.eateries);
             ActionBarManager.Instance.SetActionBarText(this.Title);
             var dataManager = DataManagerFactory.Create<ContentDataManager>();
-            try
-            {
-                this._eateryDetail = await dataManager.GetEateryAsync(this._parisheId, this._eateryId, SettingsManager.Language, DataSourcePolicy.UseOnlineFirst);
-            }
-            catch (System.Exception)
-            {
-                AndroidUtils.ShowTurnOnInternetDialog();
-            }
+            this._eateryDetail = await LoadAsync(dataManager.GetEateryAsync(this._parisheId, this._eateryId, SettingsManager.Language, DataSourcePolicy.UseOnlineFirst));
             // Nothing is shown when the screen was left or the eatery was not loaded (with nothing
             // stored and no connection, it comes back empty, without images).
             if (this.View == null || this._eateryDetail == null || this._eateryDetail.Images == null)

@@ -49,14 +49,7 @@ namespace Descubra.Droid.Fragments
             // data loads.
             this.SetupToolbar();
             var dataManager = DataManagerFactory.Create<ContentDataManager>();
-            try
-            {
-                this._eateries = await dataManager.GetEateriesAsync(this._parisheId, SettingsManager.Language, DataSourcePolicy.UseOnlineFirst);
-            }
-            catch (System.Exception)
-            {
-                AndroidUtils.ShowTurnOnInternetDialog();
-            }
+            this._eateries = await LoadAsync(dataManager.GetEateriesAsync(this._parisheId, SettingsManager.Language, DataSourcePolicy.UseOnlineFirst));
             if (this.View == null || this._eateries == null)
             {
                 AndroidUtils.ShowLoading(false);

@@ -67,14 +67,7 @@ namespace Descubra.Droid.Fragments
 
             var dataManager = DataManagerFactory.Create<ContentDataManager>();
             // The event is fetched only by id and language, without an area.
-            try
-            {
-                AgendaEvent = await dataManager.GetAgendaEventAsync(AgendaEventId, SettingsManager.Language);
-            }
-            catch (System.Exception)
-            {
-                Utils.AndroidUtils.ShowTurnOnInternetDialog();
-            }
+            AgendaEvent = await LoadAsync(dataManager.GetAgendaEventAsync(AgendaEventId, SettingsManager.Language));
             if (View == null || AgendaEvent == null)
             {
                 Utils.AndroidUtils.ShowLoading(false);

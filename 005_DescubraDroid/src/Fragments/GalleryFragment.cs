@@ -135,13 +135,7 @@ namespace Descubra.Droid.Fragments
 		public async Task LoadMoreGallery() {
 			if (!this.NoMoreItems && !this._loadingMore) {
 				this._loadingMore = true;
-				Descubra.Data.Domain.Gallery newGallery = null;
-				try {
-					newGallery = await DataManagerFactory.Create<ContentDataManager>().GetGalleryAsync (SettingsManager.Language, this.PageNumber++, DataSourcePolicy.CacheOrLive);
-				}
-				catch (Exception) {
-					AndroidUtils.ShowTurnOnInternetDialog ();
-				}
+				var newGallery = await LoadAsync (DataManagerFactory.Create<ContentDataManager>().GetGalleryAsync (SettingsManager.Language, this.PageNumber++, DataSourcePolicy.CacheOrLive));
 				this._loadingMore = false;
 
 				if (newGallery == null || newGallery.Images == null || newGallery.Images.Count == 0) {

@@ -61,14 +61,7 @@ namespace Descubra.Droid.Fragments
             SeeMoreLayout.Visibility = ViewStates.Gone;
 
             // SetupToolbar must run after this await because it reads Highlight.ShareUrl.
-            try
-            {
-                Highlight = await DataManagerFactory.Create<ContentDataManager>().GetHighlightAsync(HighlightId, SettingsManager.Language, DataSourcePolicy.Auto);
-            }
-            catch (Exception)
-            {
-                AndroidUtils.ShowTurnOnInternetDialog();
-            }
+            Highlight = await LoadAsync(DataManagerFactory.Create<ContentDataManager>().GetHighlightAsync(HighlightId, SettingsManager.Language, DataSourcePolicy.Auto));
             if (View == null || Highlight == null)
             {
                 AndroidUtils.ShowLoading(false);

@@ -52,14 +52,7 @@ namespace Descubra.Droid.Fragments
 
             // The list and its views are set up after this await, so the screen stays on the
             // loading indicator until data arrives.
-            try
-            {
-                Highlights = await DataManagerFactory.Create<ContentDataManager>().GetHighlightsAsync(SettingsManager.Language, DataSourcePolicy.Auto);
-            }
-            catch (Exception)
-            {
-                AndroidUtils.ShowTurnOnInternetDialog();
-            }
+            Highlights = await LoadAsync(DataManagerFactory.Create<ContentDataManager>().GetHighlightsAsync(SettingsManager.Language, DataSourcePolicy.Auto));
 
             if (View == null || Highlights == null)
             {

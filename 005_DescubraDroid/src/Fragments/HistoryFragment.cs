@@ -70,16 +70,7 @@ namespace Descubra.Droid.Fragments
 			// A County passed in by the caller is reused; otherwise it is fetched with the network
 			// tried first.
 			if (County == null)
-			{
-				try
-				{
-					County = await dataPathManager.GetCountyAsync(SettingsManager.Language, DataSourcePolicy.NetworkPriority);
-				}
-				catch (Exception)
-				{
-					AndroidUtils.ShowTurnOnInternetDialog();
-				}
-			}
+				County = await LoadAsync(dataPathManager.GetCountyAsync(SettingsManager.Language, DataSourcePolicy.NetworkPriority));
 
 			if (View == null || County == null)
 			{

@@ -68,14 +68,7 @@ namespace Descubra.Droid.Fragments
             var dataPathManager = DataManagerFactory.Create<ContentDataManager>();
             // Unlike the county screens, this always fetches, so any Information set by the caller
             // beforehand is replaced.
-            try
-            {
-                Information = await dataPathManager.GetInformationAsync(SettingsManager.Language, DataSourcePolicy.NetworkPriority);
-            }
-            catch (Exception)
-            {
-                AndroidUtils.ShowTurnOnInternetDialog();
-            }
+            Information = await LoadAsync(dataPathManager.GetInformationAsync(SettingsManager.Language, DataSourcePolicy.NetworkPriority));
             if (View == null || Information == null)
             {
                 AndroidUtils.ShowLoading(false);

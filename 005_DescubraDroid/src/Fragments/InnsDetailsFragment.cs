@@ -50,14 +50,7 @@ namespace Descubra.Droid.Fragments
             // InnDetail stays null until this await completes, so the button handlers and
             // SetupToolbar only run after it is loaded; the view may already be gone when the
             // await resumes.
-            try
-            {
-                InnDetail = await dataManager.GetInnAsync(_parisheId, _innId, SettingsManager.Language, DataSourcePolicy.LocalOrRemote);
-            }
-            catch (Exception)
-            {
-                AndroidUtils.ShowTurnOnInternetDialog();
-            }
+            InnDetail = await LoadAsync(dataManager.GetInnAsync(_parisheId, _innId, SettingsManager.Language, DataSourcePolicy.LocalOrRemote));
 
             // Nothing is shown when the screen was left or the inn was not loaded (with nothing
             // stored and no connection, it comes back empty, without images).

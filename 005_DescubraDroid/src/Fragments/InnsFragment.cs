@@ -49,14 +49,7 @@ namespace Descubra.Droid.Fragments
             this.SetupToolbar();
 
             var dataManager = DataManagerFactory.Create<ContentDataManager>();
-            try
-            {
-                this._inns = await dataManager.GetInnsAsync(this._parisheId, SettingsManager.Language, DataSourcePolicy.UseOnlineFirst);
-            }
-            catch (System.Exception)
-            {
-                AndroidUtils.ShowTurnOnInternetDialog();
-            }
+            this._inns = await LoadAsync(dataManager.GetInnsAsync(this._parisheId, SettingsManager.Language, DataSourcePolicy.UseOnlineFirst));
             if (this.View == null || this._inns == null)
             {
                 AndroidUtils.ShowLoading(false);

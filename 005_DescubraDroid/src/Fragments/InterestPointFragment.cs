@@ -63,14 +63,7 @@ namespace Descubra.Droid.Fragments
             base.OnViewCreated(view, savedInstanceState);
 
             // SetupToolbar must run after this await because it reads InterestPoint.ShareUrl.
-            try
-            {
-                InterestPoint = await DataManagerFactory.Create<ContentDataManager>().GetInterestPointAsync(_interestPointId, SettingsManager.Language, DataSourcePolicy.Auto);
-            }
-            catch (System.Exception)
-            {
-                AndroidUtils.ShowTurnOnInternetDialog();
-            }
+            InterestPoint = await LoadAsync(DataManagerFactory.Create<ContentDataManager>().GetInterestPointAsync(_interestPointId, SettingsManager.Language, DataSourcePolicy.Auto));
             // Nothing is shown when the screen was left or the point was not loaded (with nothing
             // stored and no connection, it comes back empty, without images).
             if (View == null || InterestPoint == null || InterestPoint.Images == null)

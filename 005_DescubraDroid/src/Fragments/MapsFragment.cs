@@ -100,13 +100,9 @@ namespace Descubra.Droid.Fragments
             // the cached lists.
             if (SimpleMapManagement.Instance.Landmarks == null)
             {
-                try
+                SimpleMapManagement.Instance.Landmarks = (await LoadAsync(contentService.GetLandmarksAsync(SettingsManager.Language)))?.ToList();
+                if (SimpleMapManagement.Instance.Landmarks == null)
                 {
-                    SimpleMapManagement.Instance.Landmarks = (await contentService.GetLandmarksAsync(SettingsManager.Language)).ToList();
-                }
-                catch (Exception)
-                {
-                    AndroidUtils.ShowTurnOnInternetDialog();
                     AndroidUtils.ShowLoading(false);
                     return;
                 }
@@ -157,14 +153,7 @@ namespace Descubra.Droid.Fragments
 
             if (SimpleMapManagement.Instance.Filters == null)
             {
-                try
-                {
-                    SimpleMapManagement.Instance.Filters = (await contentService.GetMapFiltersAsync(SettingsManager.Language)).ToList();
-                }
-                catch (Exception)
-                {
-                    AndroidUtils.ShowTurnOnInternetDialog();
-                }
+                SimpleMapManagement.Instance.Filters = (await LoadAsync(contentService.GetMapFiltersAsync(SettingsManager.Language)))?.ToList();
             }
 
             _filters = SimpleMapManagement.Instance.Filters;

@@ -70,26 +70,7 @@ namespace Descubra.Droid.Fragments
                         // Only download if it is online
                         if (Utils.AndroidUtils.IsNetworkConnected(Activity))
                         {
-                            // Keeps the screen on only while the awaited download runs, so the
-                            // device does not sleep mid-transfer; the window is kept, as the
-                            // screen may be left before the download ends.
-                            var window = Activity.Window;
-                            window.AddFlags(WindowManagerFlags.KeepScreenOn);
-                            try
-                            {
-                                await OfflineManager.UpdateContentAsync();
-                            }
-                            catch (Exception)
-                            {
-                                // A download that fails, e.g. with the connection lost, ends as a
-                                // cancel does, and the user is told.
-                                OfflineManager.CancelUpdate();
-                                AndroidUtils.ShowTurnOnInternetDialog();
-                            }
-                            finally
-                            {
-                                window.ClearFlags(WindowManagerFlags.KeepScreenOn);
-                            }
+                            await UpdateContentKeepingScreenOnAsync();
                         }
                         else
                         {
@@ -175,21 +156,7 @@ namespace Descubra.Droid.Fragments
                 // Only download if it is online
                 if (Utils.AndroidUtils.IsNetworkConnected(Activity))
                 {
-                    var window = Activity.Window;
-                    window.AddFlags(WindowManagerFlags.KeepScreenOn);
-                    try
-                    {
-                        await OfflineManager.UpdateContentAsync();
-                    }
-                    catch (Exception)
-                    {
-                        OfflineManager.CancelUpdate();
-                        AndroidUtils.ShowTurnOnInternetDialog();
-                    }
-                    finally
-                    {
-                        window.ClearFlags(WindowManagerFlags.KeepScreenOn);
-                    }
+                    await UpdateContentKeepingScreenOnAsync();
                 }
                 else
                 {
@@ -232,6 +199,31 @@ namespace Descubra.Droid.Fragments
                 OfflineManager.CancelUpdate();
             }
 
+        }
+
+        /// <summary>
+        /// Keeps the screen on only while the awaited download runs, so the device does not sleep
+        /// mid-transfer; the window is kept, as the screen may be left before the download ends.
+        /// A download that fails, e.g. with the connection lost, ends as a cancel does, and the
+        /// user is told.
+        /// </summary>
+        private async System.Threading.Tasks.Task UpdateContentKeepingScreenOnAsync()
+        {
+            var window = Activity.Window;
+            window.AddFlags(WindowManagerFlags.KeepScreenOn);
+            try
+            {
+                await OfflineManager.UpdateContentAsync();
+            }
+            catch (Exception)
+            {
+                OfflineManager.CancelUpdate();
+                AndroidUtils.ShowTurnOnInternetDialog();
+            }
+            finally
+            {
+                window.ClearFlags(WindowManagerFlags.KeepScreenOn);
+            }
         }
 
         /// <summary>

@@ -39,14 +39,7 @@ namespace Descubra.Droid.Fragments
         {
             base.OnViewCreated(view, savedInstanceState);
             var dataManager = DataManagerFactory.Create<ContentDataManager>();
-            try
-            {
-                this.Parish = await dataManager.GetParishAsync(this._parisheId, SettingsManager.Language, DataSourcePolicy.UseOnlineFirst);
-            }
-            catch (System.Exception)
-            {
-                AndroidUtils.ShowTurnOnInternetDialog();
-            }
+            this.Parish = await LoadAsync(dataManager.GetParishAsync(this._parisheId, SettingsManager.Language, DataSourcePolicy.UseOnlineFirst));
             if (this.View == null || this.Parish == null)
             {
                 AndroidUtils.ShowLoading(false);

@@ -73,15 +73,8 @@ namespace Descubra.Droid.Fragments
 				var service = ServiceFactory.Create <ContentService>();
 
 				// The service query uses the current language setting, so results follow the
-				// language the user picked.
-				try
-				{
-					_searchResultItems = await service.SearchAsync(SearchEditText.Text, SettingsManager.Language);
-				}
-				catch (Exception)
-				{
-					AndroidUtils.ShowTurnOnInternetDialog();
-				}
+				// language the user picked. A failed search keeps the previous results.
+				_searchResultItems = await LoadAsync(service.SearchAsync(SearchEditText.Text, SettingsManager.Language)) ?? _searchResultItems;
 				if (View == null || _searchResultItems == null)
 				{
 					AndroidUtils.ShowLoading(false);

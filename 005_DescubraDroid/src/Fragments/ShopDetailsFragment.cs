@@ -68,14 +68,7 @@ namespace Descubra.Droid.Fragments
             ActionBarManager.Instance.SetActionBarText(Title);
 
             var dataManager = Lorvolia.SD.PCL.Core.Management.DataManagerFactory.Create<ContentDataManager>();
-            try
-            {
-                _shopDetail = await dataManager.GetShopAsync(_parisheId, _shopId, SettingsManager.Language);
-            }
-            catch (System.Exception)
-            {
-                AndroidUtils.ShowTurnOnInternetDialog();
-            }
+            _shopDetail = await LoadAsync(dataManager.GetShopAsync(_parisheId, _shopId, SettingsManager.Language));
             // Nothing is shown when the screen was left or the shop was not loaded (with nothing
             // stored and no connection, it comes back empty, without images).
             if (View == null || _shopDetail == null || _shopDetail.Images == null)

@@ -56,14 +56,7 @@ namespace Descubra.Droid.Fragments
             SetupToolbar();
 
             var dataManager = Lorvolia.SD.PCL.Core.Management.DataManagerFactory.Create<ContentDataManager>();
-            try
-            {
-                _shopping = await dataManager.GetShoppingAsync(_parisheId, SettingsManager.Language);
-            }
-            catch (Exception)
-            {
-                AndroidUtils.ShowTurnOnInternetDialog();
-            }
+            _shopping = await LoadAsync(dataManager.GetShoppingAsync(_parisheId, SettingsManager.Language));
             if (View == null || _shopping == null)
             {
                 AndroidUtils.ShowLoading(false);
