@@ -26,9 +26,8 @@ namespace Lorvolia.SD.PCL.Utils.Web
 
         private static bool CheckConnectivity()
         {
-            var result = true;
             // Always reports connected.
-            return result;
+            return true;
         }
 
         #endregion
