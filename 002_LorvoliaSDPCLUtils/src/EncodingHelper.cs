@@ -25,12 +25,12 @@ namespace Lorvolia.SD.PCL.Utils
         public static string ConvertToUTF8(string str, string encoding)
         {
             var enc = Encoding.GetEncoding(encoding);
-            var unicodeBytes = enc.GetBytes(str);
+            var encodedBytes = enc.GetBytes(str);
             // Converts the bytes produced by the named encoding into UTF-8 bytes so they can be
             // decoded as UTF-8 below.
-            var asciiBytes = Encoding.Convert(enc, Encoding.UTF8, unicodeBytes);
+            var utf8Bytes = Encoding.Convert(enc, Encoding.UTF8, encodedBytes);
 
-            return Encoding.UTF8.GetString(asciiBytes, 0, asciiBytes.Length);
+            return Encoding.UTF8.GetString(utf8Bytes, 0, utf8Bytes.Length);
         }
 
         #endregion
