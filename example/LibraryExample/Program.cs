@@ -1,5 +1,6 @@
-// Example: the library calls that the app does not make (002: ListHelper, QueryStringHelper, WebRequestHelper with
-// EncodingHelper, FileDownloadHelper), made as a caller would, against a server of its own on 127.0.0.1.
+// Example: the library calls that the app does not make (Lorvolia.SD.PCL.Utils: ListHelper, QueryStringHelper,
+// WebRequestHelper with EncodingHelper, FileDownloadHelper), made as a caller would, against a server of its own on
+// 127.0.0.1.
 using System;
 using System.Collections.Generic;
 using System.IO;
