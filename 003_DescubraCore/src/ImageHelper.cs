@@ -7,7 +7,7 @@ namespace Descubra.Core
             if (url == null) return null;
             var result = url;
             if (result.EndsWith(".jpg") || result.EndsWith(".jpeg") || result.EndsWith(".png"))
-                result += "?width=" + (600);
+                result += "?width=" + Descubra.Data.Constants.IMAGES_WIDTH;
             return result;
         }
     }

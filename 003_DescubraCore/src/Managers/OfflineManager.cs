@@ -649,7 +649,7 @@ namespace Descubra.Core.Managers
                         // request URL, so the map key stays the original address.
                         if (filename.EndsWith(".jpg") || filename.EndsWith(".jpeg") || filename.EndsWith(".png"))
                         {
-                            filenameWithQueryString += "?width=600";
+                            filenameWithQueryString += "?width=" + Data.Constants.IMAGES_WIDTH;
                         }
                         using (var response = await httpClient.GetStreamAsync(filenameWithQueryString))
                         {
