@@ -149,11 +149,9 @@ namespace Descubra.Core.Managers
         public async System.Threading.Tasks.Task SetupAsync()
         {
             // gestão do estado da aplicação
-            Boolean offlineMode = _offlineMode; //default
             // The result goes straight into the field rather than through the setter, so startup
             // neither cancels anything nor rewrites the file.
-            bool err = await GetOfflineModePropertyAsync(); //fromFile
-            _offlineMode = err;
+            _offlineMode = await GetOfflineModePropertyAsync(); //fromFile
 
             // gestão dos downloadables
             try
@@ -181,8 +179,7 @@ namespace Descubra.Core.Managers
                 {
                     IFile fileNamesFile = await OfflineFolder.GetFileAsync("filenames");
                     var content = (await fileNamesFile.ReadAllTextAsync());
-                    var filenames = Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<string, string>>(content);
-                    Filenames = filenames;
+                    Filenames = Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<string, string>>(content);
                 }
             }
             catch (Exception)
@@ -551,15 +548,13 @@ namespace Descubra.Core.Managers
                 if (OfflineFolder == null)
                 {
                     IFile offlineFile = await FileSystem.Current.LocalStorage.GetFileAsync("offline");
-                    IFolder folder = await (FileSystem.Current.LocalStorage.GetFolderAsync((await offlineFile.ReadAllTextAsync())));
-                    OfflineFolder = folder;
+                    OfflineFolder = await (FileSystem.Current.LocalStorage.GetFolderAsync((await offlineFile.ReadAllTextAsync())));
                 }
                 if (Filenames == null)
                 {
                     IFile fileNamesFile = await OfflineFolder.GetFileAsync("filenames");
                     var content = (await fileNamesFile.ReadAllTextAsync());
-                    var filenames = Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<string, string>>(content);
-                    Filenames = filenames;
+                    Filenames = Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<string, string>>(content);
                 }
                 IFile getFile = await OfflineFolder.GetFileAsync(filename);
                 var content1 = await getFile.ReadAllTextAsync();
