@@ -556,9 +556,9 @@ namespace Descubra.Core.Managers
                     var content = (await fileNamesFile.ReadAllTextAsync());
                     Filenames = Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<string, string>>(content);
                 }
-                IFile getFile = await OfflineFolder.GetFileAsync(filename);
-                var content1 = await getFile.ReadAllTextAsync();
-                return Newtonsoft.Json.JsonConvert.DeserializeObject<T>(content1);
+                IFile objectFile = await OfflineFolder.GetFileAsync(filename);
+                var objectJson = await objectFile.ReadAllTextAsync();
+                return Newtonsoft.Json.JsonConvert.DeserializeObject<T>(objectJson);
             }
             catch (Exception)
             { 
@@ -584,8 +584,8 @@ namespace Descubra.Core.Managers
                         {
                             if (child.NodeType == Data.Domain.RichTextNodeType.Image)
                             {
-                                var imageType = child.Value as Newtonsoft.Json.Linq.JObject;
-                                var fileToDownload = imageType["Source"].ToString();
+                                var image = child.Value as Newtonsoft.Json.Linq.JObject;
+                                var fileToDownload = image["Source"].ToString();
                                 GetFileDownloadable(fileToDownload);
                             }
                         }
