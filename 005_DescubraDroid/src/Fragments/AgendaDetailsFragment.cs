@@ -39,7 +39,7 @@ namespace Descubra.Droid.Fragments
 
             // The event id is read from Arguments, so the fragment must be created with a bundle
             // holding "AgendaEventId".
-            _agendaEventId = (int)Arguments.GetInt("AgendaEventId");
+            _agendaEventId = Arguments.GetInt("AgendaEventId");
 
             return p0.Inflate(Resource.Layout.fragment_agenda_details, p1, false);
         }
@@ -117,7 +117,7 @@ namespace Descubra.Droid.Fragments
             }
             iconsBar.AddButton(iconsBar.CreateMapButton(MapButtonClicked, Android.Graphics.Color.Black));
             iconsBar.AddButton(iconsBar.CreateGotoButton(GotoButtonClicked, Android.Graphics.Color.Black));
-            (View.FindViewById<RelativeLayout>(Resource.Id.agendaDetailFooter) as View).Click += AgendaDetailsFragment_Click;
+            View.FindViewById<RelativeLayout>(Resource.Id.agendaDetailFooter).Click += AgendaDetailsFragment_Click;
 
             AndroidUtils.ShowLoading(false);
         }
