@@ -48,9 +48,7 @@ namespace Descubra.Droid.Fragments
             _activityId = Arguments.GetInt("ActivityId");
             _parisheId = Arguments.GetInt("ParisheId");
 
-            var view = inflater.Inflate(Resource.Layout.ShopDetailsLayout, container, false);
-            
-            return view;
+            return inflater.Inflate(Resource.Layout.ShopDetailsLayout, container, false);
         }
 
         /// <summary>

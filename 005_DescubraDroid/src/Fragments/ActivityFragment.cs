@@ -46,9 +46,7 @@ namespace Descubra.Droid.Fragments
 
             _parisheId = Arguments.GetInt("ParisheId");
 
-            var view = inflater.Inflate(Resource.Layout.ActivityListLayout, container, false);
-
-            return view;
+            return inflater.Inflate(Resource.Layout.ActivityListLayout, container, false);
         }
 
         public async override void OnViewCreated(View view, Bundle savedInstanceState)

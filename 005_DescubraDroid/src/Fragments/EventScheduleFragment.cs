@@ -56,9 +56,7 @@ namespace Descubra.Droid.Fragments
             // An absent argument yields 0.
             AgendaEventId = Arguments.GetInt("AgendaEventId");            
 
-            var view = inflater.Inflate(Resource.Layout.EventScheduleLayout, container, false);
-            
-            return view;
+            return inflater.Inflate(Resource.Layout.EventScheduleLayout, container, false);
         }
 
         public async override void OnViewCreated(View view, Bundle savedInstanceState)

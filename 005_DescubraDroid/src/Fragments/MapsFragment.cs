@@ -219,9 +219,8 @@ namespace Descubra.Droid.Fragments
             try
             {
                 var imageBytes = await httpClient.GetByteArrayAsync(url);
-                var imageBytesArray = imageBytes;
 
-                return Android.Graphics.BitmapFactory.DecodeByteArray(imageBytesArray, 0, imageBytesArray.Length);
+                return Android.Graphics.BitmapFactory.DecodeByteArray(imageBytes, 0, imageBytes.Length);
             }
             catch (Exception)
             {

@@ -49,9 +49,7 @@ namespace Descubra.Droid.Fragments
             _shopId = Arguments.GetInt("ShopId");
             _parisheId = Arguments.GetInt("ParisheId");
 
-            var view = inflater.Inflate(Resource.Layout.ShopDetailsLayout, container, false);
-            
-            return view;
+            return inflater.Inflate(Resource.Layout.ShopDetailsLayout, container, false);
         }
 
         /// <summary>
