@@ -95,7 +95,6 @@ namespace Descubra.Droid.Fragments
 
             //Images
             var images = _activityDetail.Images.ToList();
-            var width = 0;
             var density = View.Context.Resources.DisplayMetrics.Density;
             // Fixed 200 dp slider height in pixels, e.g. density 1.5 gives 300 px.
             var height = (int)(200 * density); //Altura de la imagen
@@ -104,9 +103,8 @@ namespace Descubra.Droid.Fragments
             // The full display width in pixels becomes the slider width.
             Activity.WindowManager.DefaultDisplay.GetSize(size);
             int screenWidth = size.X;
-            width = screenWidth;
 
-            view.FindViewById<ImageSliderControl>(Resource.Id.imageSliderUserControl).Init(width, images, height);
+            view.FindViewById<ImageSliderControl>(Resource.Id.imageSliderUserControl).Init(screenWidth, images, height);
 
             //Icons
             var iconsBar = view.FindViewById<IconsBarView>(Resource.Id.IconsBar);

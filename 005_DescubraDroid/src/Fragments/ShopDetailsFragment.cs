@@ -100,8 +100,6 @@ namespace Descubra.Droid.Fragments
 
             //Images
             var images = _shopDetail.Images.ToList();
-            // Starts at 0 but is always replaced by the full screen width below.
-            var width = 0;
             var density = View.Context.Resources.DisplayMetrics.Density;
             // 200 dp converted to pixels, e.g. density 2.0 gives 400 px; the slider is full width
             // by this fixed height.
@@ -112,9 +110,8 @@ namespace Descubra.Droid.Fragments
             // as the navigation bar.
             Activity.WindowManager.DefaultDisplay.GetSize(size);
             int screenWidth = size.X;
-            width = screenWidth;
 
-            view.FindViewById<ImageSliderControl>(Resource.Id.imageSliderUserControl).Init(width, images, height);
+            view.FindViewById<ImageSliderControl>(Resource.Id.imageSliderUserControl).Init(screenWidth, images, height);
 
             //Icons
             var iconsBar = view.FindViewById<IconsBarView>(Resource.Id.IconsBar);
