@@ -342,7 +342,7 @@ namespace Descubra.Droid.Fragments
 							{
 								// Default centre when no coordinates were passed, at the default
 								// zoom of 10.
-								ChangeLocation(new LatLng(40.7729522, -7.0792232));
+								ChangeLocation(new LatLng(Descubra.Data.Constants.LATITUDE, Descubra.Data.Constants.LONGITUDE));
 							} catch(Exception e)
 							{
 								Console.WriteLine(e.Message);
