@@ -28,7 +28,7 @@ namespace Descubra.Droid.Fragments
 			this.Title = this.Resources.GetString (Resource.String.actionbar_fontsize);
 			ActionBarManager.Instance.SetActionBarText (this.Title);
 
-			var languageSpinner = this.View.FindViewById<Spinner>(Resource.Id.fontsizeSpinner);
+			var fontsizeSpinner = this.View.FindViewById<Spinner>(Resource.Id.fontsizeSpinner);
 
 			// Fills sizes 15 to 25 into indexes 0 to 10. For example, "15" goes at 0 and "25" at
 			// 10.
@@ -42,18 +42,18 @@ namespace Descubra.Droid.Fragments
 
 			// ItemSelected is attached before SetSelection, so the initial selection also calls
 			// SaveFontSize with the current value.
-			languageSpinner.ItemSelected += languageSpinner_ItemSelected;
-			languageSpinner.Adapter = adapter;
+			fontsizeSpinner.ItemSelected += fontsizeSpinner_ItemSelected;
+			fontsizeSpinner.Adapter = adapter;
 
 			// GetPosition returns -1 when the saved size is not in 15 to 25.
 			int spinnerPosition = adapter.GetPosition(SettingsManager.Fontsize.ToString());
-			languageSpinner.SetSelection(spinnerPosition);
+			fontsizeSpinner.SetSelection(spinnerPosition);
 
 			AndroidUtils.ShowLoading (false);
 		}
 
 
-		private void languageSpinner_ItemSelected(object sender, AdapterView.ItemSelectedEventArgs e)
+		private void fontsizeSpinner_ItemSelected(object sender, AdapterView.ItemSelectedEventArgs e)
 		{
 			SettingsManager.SaveFontSize(((Spinner)sender).GetItemAtPosition(e.Position).ToString());
 		}
