@@ -62,10 +62,9 @@ namespace Descubra.Droid.Fragments
             var layout = this.View.FindViewById<LinearLayout>(Resource.Id.eateryScrollDescription);
             RichTextUserControl.Init(this._eateryDetail.Description, this.View.Context, layout, Color.Black, SettingsManager.Fontsize, null, null);
             var lstIdString = this._eateryDetail.Images.ToList<string>();
-            // Although it is named width, this holds the display density, not a width.
-            var width = View.Context.Resources.DisplayMetrics.Density;
+            var density = View.Context.Resources.DisplayMetrics.Density;
             // The slider is 200 dp tall, converted to pixels. A density of 2.0 gives 400 px.
-            int heightPx = (int)(200 * width);
+            int heightPx = (int)(200 * density);
             var point = new Point();
             // The slider width is the full display width in pixels, measured from the activity's
             // window.
