@@ -86,18 +86,18 @@ namespace Descubra.Droid.Fragments
             RichTextUserControl.Init(this._agendaEventDetail.Description, View.Context, layoutText, Android.Graphics.Color.Black, SettingsManager.Fontsize);
 
             var images = _agendaEventDetail.Images.ToList();
-            // Each image is capped at 200 dips, turned into pixels for this screen; at density 2.0
+            // The images are 200 dips high, turned into pixels for this screen; at density 2.0
             // that is 400 px.
-            const int maxWidthPerImageInDips = 200;
+            const int imageHeightInDips = 200;
             float density = this.View.Context.Resources.DisplayMetrics.Density;
-            int maxWidthPerImageInPx = (int)(maxWidthPerImageInDips * density);
+            int imageHeightInPx = (int)(imageHeightInDips * density);
 
             // The slider gets the full display width in pixels, not the width of this view.
             Point size = new Point();
             Activity.WindowManager.DefaultDisplay.GetSize(size);
             var Width = size.X;
 
-            View.FindViewById<ImageSliderControl>(Resource.Id.agendaImageSlider).Init(Width, images, maxWidthPerImageInPx);
+            View.FindViewById<ImageSliderControl>(Resource.Id.agendaImageSlider).Init(Width, images, imageHeightInPx);
 
             var iconsBar = View.FindViewById<IconsBarView>(Resource.Id.iconsBar);
             iconsBar.Init();
