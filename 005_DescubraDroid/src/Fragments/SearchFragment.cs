@@ -102,16 +102,16 @@ namespace Descubra.Droid.Fragments
 
 		private void ItemClick (object sender, int e)
 		{
-		    var position = _searchResultItems[e];
+		    var item = _searchResultItems[e];
 			// The result's NodeType picks the screen; any type not listed here leaves the current
 			// screen unchanged.
-			switch (position.NodeType)
+			switch (item.NodeType)
 			{
 				case NodeType.Map:
 					ScreenManager.Instance.ChangeScreen(new ChangeScreenEventArgs
 					{
 						Screen = "SCREEN_INTERESTPOINT",
-						InterestPointId = position.Id
+						InterestPointId = item.Id
 					});
 					break;
 				case NodeType.County:
@@ -124,14 +124,14 @@ namespace Descubra.Droid.Fragments
 					ScreenManager.Instance.ChangeScreen(new ChangeScreenEventArgs
 					{
 						Screen = "SCREEN_PARISH",
-						ParisheId = position.Id
+						ParisheId = item.Id
 					});
 					break;
 				case NodeType.Eatery:
 					ScreenManager.Instance.ChangeScreen(new ChangeScreenEventArgs
 					{
 						Screen = "SCREEN_EATERY_DETAILS",
-						EateryId = position.Id,
+						EateryId = item.Id,
                 		ParisheId = 0
 					});
 					break;
@@ -139,7 +139,7 @@ namespace Descubra.Droid.Fragments
 					ScreenManager.Instance.ChangeScreen(new ChangeScreenEventArgs
 					{
 						Screen = "SCREEN_INNS_DETAILS",
-						InnId = position.Id,
+						InnId = item.Id,
                 		ParisheId = 0
 					});
 					break;
@@ -147,14 +147,14 @@ namespace Descubra.Droid.Fragments
 					ScreenManager.Instance.ChangeScreen(new ChangeScreenEventArgs
 					{
 						Screen = "SCREEN_AGENDA_DETAILS" ,
-						AgendaEventId = position.Id
+						AgendaEventId = item.Id
 					});
 					break;
 				case NodeType.GalleryImage:
 					ScreenManager.Instance.ChangeScreen(new ChangeScreenEventArgs
 					{
 						Screen = "SCREEN_GALLERY_DETAILS",
-						ImageId = position.Id
+						ImageId = item.Id
 					});
 					break;
 				case NodeType.Informations:
@@ -167,14 +167,14 @@ namespace Descubra.Droid.Fragments
 					ScreenManager.Instance.ChangeScreen(new ChangeScreenEventArgs
 					{
 						Screen = "SCREEN_HIGHLIGHT",
-						Id = position.Id
+						Id = item.Id
 					});
 					break;
 				case NodeType.Activity:
 					ScreenManager.Instance.ChangeScreen(new ChangeScreenEventArgs
 					{
 						Screen = "SCREEN_ACTIVITY",
-						ActivityId = position.Id,
+						ActivityId = item.Id,
 						ParisheId = 0
 					});
 					break;
@@ -182,7 +182,7 @@ namespace Descubra.Droid.Fragments
 					ScreenManager.Instance.ChangeScreen(new ChangeScreenEventArgs
 					{
 						Screen = "SCREEN_SHOP",
-						ShopId = position.Id,
+						ShopId = item.Id,
 						ParisheId = 0
 					});
 					break;
