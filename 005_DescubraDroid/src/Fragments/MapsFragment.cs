@@ -128,7 +128,7 @@ namespace Descubra.Droid.Fragments
                     }
 
 					// Filter null tasks out
-					tasks	= tasks.Where ((idx) => {return idx != null;}).ToArray ();
+					tasks	= tasks.Where ((task) => {return task != null;}).ToArray ();
 					urls = urls.Where(u => u != null).ToList();
 
                 // Downloads run concurrently; a failed download gives no bitmap, so its landmarks
