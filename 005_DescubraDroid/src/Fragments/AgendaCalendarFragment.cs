@@ -149,9 +149,9 @@ namespace Descubra.Droid.Fragments
                     _currentDay = Convert.ToInt32((gridView.Adapter as CalendarAdapter).GetItem(e.Position));
 
                     var dataManager = DataManagerFactory.Create<ContentDataManager>();
-                    var now = new DateTime(_currentYear, _currentMonth + 1, _currentDay);
+                    var selectedDay = new DateTime(_currentYear, _currentMonth + 1, _currentDay);
                     var dataSourcePolicy = Lorvolia.SD.Win8.Data.Enums.DataSourcePolicy.Any;
-                    var events = await dataManager.GetAgendaEventsByDayAsync(now.Year, now.Month, now.Day, SettingsManager.Language, dataSourcePolicy);
+                    var events = await dataManager.GetAgendaEventsByDayAsync(selectedDay.Year, selectedDay.Month, selectedDay.Day, SettingsManager.Language, dataSourcePolicy);
 
                     // A day without events, or a screen left while loading, does nothing except hide
                     // the loading indicator.
