@@ -134,10 +134,10 @@ namespace Descubra.Droid.UserControls
                                 vewv.Settings.JavaScriptEnabled = true;
                                 vewv.SetWebChromeClient(webChromeClient);
                                 vewv.SetPadding(0, 0, 0, 0);
-                                int mw = 200;
-                                var sweece = context.Resources.DisplayMetrics.Density;
+                                int videoHeightDp = 200;
+                                var density = context.Resources.DisplayMetrics.Density;
                                 // The video frame is 200 dp tall; at density 2.75 that is 550 px.
-                                int CALCULATEDPIXELS = (int)(mw * sweece);
+                                int CALCULATEDPIXELS = (int)(videoHeightDp * density);
                                 vewv.LayoutParameters = new LinearLayout.LayoutParams(LinearLayout.LayoutParams.MatchParent, CALCULATEDPIXELS);
                                 vewv.Visibility = ViewStates.Visible;
                                 // The query suffix is added by plain concatenation, so it assumes
