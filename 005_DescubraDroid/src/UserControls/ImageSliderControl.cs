@@ -130,7 +130,7 @@ namespace Descubra.Droid.UserControls
                 // Runs the margin from 0 to -width over 500 ms; with width 1080, the current image
                 // ends at -1080 while the incoming one goes from 1080 to 0.
                 _animator = ValueAnimator.OfInt(0, -_appWidth);
-                _animator.Update += _animator0_UpdateRight;
+                _animator.Update += _animator_UpdateRight;
                 _animator.AnimationEnd += _animator_AnimationEndRight;
                 _animator.SetDuration(500);
                 _animator.Start();
@@ -161,7 +161,7 @@ namespace Descubra.Droid.UserControls
             if (_animator == null || !_animator.IsRunning)
             {
                 _animator = ValueAnimator.OfInt(0, _appWidth);
-                _animator.Update += _animator0_UpdateLeft;
+                _animator.Update += _animator_UpdateLeft;
                 _animator.AnimationEnd += _animator_AnimationEndLeft;
                 _animator.SetDuration(500);
                 _animator.Start();
@@ -174,7 +174,7 @@ namespace Descubra.Droid.UserControls
         /// </summary>
         private void _animator_AnimationEndRight(object sender, EventArgs e)
         {
-            _animator.Update -= _animator0_UpdateRight;
+            _animator.Update -= _animator_UpdateRight;
             _animator.AnimationEnd -= _animator_AnimationEndRight;
             View tempView = (View)_imageViewList[_currentImage];
             tempView.Visibility = ViewStates.Invisible;
@@ -195,7 +195,7 @@ namespace Descubra.Droid.UserControls
         /// Both images move by the same animated value and stay exactly one width apart, so no gap
         /// opens between them.
         /// </summary>
-        private void _animator0_UpdateRight(object sender, ValueAnimator.AnimatorUpdateEventArgs e)
+        private void _animator_UpdateRight(object sender, ValueAnimator.AnimatorUpdateEventArgs e)
         {
 
             View tempView = (View)_imageViewList[_currentImage];
@@ -216,7 +216,7 @@ namespace Descubra.Droid.UserControls
             newImage.LayoutParameters = newParams;
         }
 
-        private void _animator0_UpdateLeft(object sender, ValueAnimator.AnimatorUpdateEventArgs e)
+        private void _animator_UpdateLeft(object sender, ValueAnimator.AnimatorUpdateEventArgs e)
         {
 
             View tempView = (View)_imageViewList[_currentImage];
@@ -243,7 +243,7 @@ namespace Descubra.Droid.UserControls
         /// </summary>
         private void _animator_AnimationEndLeft(object sender, EventArgs e)
         {
-            _animator.Update -= _animator0_UpdateLeft;
+            _animator.Update -= _animator_UpdateLeft;
             _animator.AnimationEnd -= _animator_AnimationEndLeft;
             View tempView = (View)_imageViewList[_currentImage];
             tempView.Visibility = ViewStates.Invisible;
