@@ -110,7 +110,7 @@ namespace Descubra.Droid.Adapters
             if (OnChecked != null)
             {
                 // Parses the position stored at bind time, for example "3" selects items[3].
-                var position = Convert.ToInt32(((View)(sender as CheckBox)).ContentDescription);
+                var position = Convert.ToInt32((sender as CheckBox).ContentDescription);
                 OnChecked(this, new ChangeScreenEventArgs() { MapFilterId = items[position].Id, Checked = check });
             }
         }

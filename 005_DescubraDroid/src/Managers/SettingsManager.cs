@@ -102,7 +102,7 @@ namespace Descubra.Droid.Managers
             if (fontSize == null)
             {
                 // Default font size used when none has been saved yet.
-                Fontsize = (float)15;
+                Fontsize = 15;
             }
             else
             {

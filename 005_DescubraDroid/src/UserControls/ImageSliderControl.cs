@@ -176,7 +176,7 @@ namespace Descubra.Droid.UserControls
         {
             _animator.Update -= _animator_UpdateRight;
             _animator.AnimationEnd -= _animator_AnimationEndRight;
-            View tempView = (View)_imageViewList[_currentImage];
+            View tempView = _imageViewList[_currentImage];
             tempView.Visibility = ViewStates.Invisible;
             var tempParams = new LinearLayout.LayoutParams(tempView.LayoutParameters);
             tempParams.LeftMargin = _appWidth;
@@ -198,7 +198,7 @@ namespace Descubra.Droid.UserControls
         private void _animator_UpdateRight(object sender, ValueAnimator.AnimatorUpdateEventArgs e)
         {
 
-            View tempView = (View)_imageViewList[_currentImage];
+            View tempView = _imageViewList[_currentImage];
             ImageView newImage;
             if (_currentImage < _imageViewList.Count - 1)
             {
@@ -219,7 +219,7 @@ namespace Descubra.Droid.UserControls
         private void _animator_UpdateLeft(object sender, ValueAnimator.AnimatorUpdateEventArgs e)
         {
 
-            View tempView = (View)_imageViewList[_currentImage];
+            View tempView = _imageViewList[_currentImage];
             ImageView newImage;
             if (_currentImage > 0)
             {
@@ -245,7 +245,7 @@ namespace Descubra.Droid.UserControls
         {
             _animator.Update -= _animator_UpdateLeft;
             _animator.AnimationEnd -= _animator_AnimationEndLeft;
-            View tempView = (View)_imageViewList[_currentImage];
+            View tempView = _imageViewList[_currentImage];
             tempView.Visibility = ViewStates.Invisible;
             var tempParams = new LinearLayout.LayoutParams(tempView.LayoutParameters);
             tempParams.LeftMargin = _appWidth;
