@@ -84,7 +84,7 @@ namespace Descubra.Droid.Managers
                 }
                 else
                 {
-                    Language = "pt-PT";
+                    Language = Descubra.Data.Constants.DEFAULT_LOCALE;
                 }
             }
 
