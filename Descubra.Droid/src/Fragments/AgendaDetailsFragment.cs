@@ -30,7 +30,7 @@ namespace Descubra.Droid.Fragments
         /// The loading indicator turned on here is turned off in OnViewCreated, once the event has
         /// loaded or could not be.
         /// </summary>
-        public override Android.Views.View OnCreateView(Android.Views.LayoutInflater p0, Android.Views.ViewGroup p1, Android.OS.Bundle p2)
+        public override Android.Views.View OnCreateView(Android.Views.LayoutInflater inflater, Android.Views.ViewGroup container, Android.OS.Bundle savedInstanceState)
         {
             AndroidUtils.ShowLoading(true);
             Title = this.Resources.GetString(Resource.String.fragment_title_agenda);
@@ -41,7 +41,7 @@ namespace Descubra.Droid.Fragments
             // holding "AgendaEventId".
             _agendaEventId = Arguments.GetInt("AgendaEventId");
 
-            return p0.Inflate(Resource.Layout.fragment_agenda_details, p1, false);
+            return inflater.Inflate(Resource.Layout.fragment_agenda_details, container, false);
         }
 
         public int AgendaEventId

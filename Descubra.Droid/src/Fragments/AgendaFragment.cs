@@ -23,14 +23,14 @@ namespace Descubra.Droid.Fragments
 		private DateTime? _date;
 		private IList<AgendaEventSummary> _agenda;
 
-		public override View OnCreateView(Android.Views.LayoutInflater p0, Android.Views.ViewGroup p1, Android.OS.Bundle p2)
+		public override View OnCreateView(Android.Views.LayoutInflater inflater, Android.Views.ViewGroup container, Android.OS.Bundle savedInstanceState)
 		{
 			AndroidUtils.ShowLoading (true);
 
 			this.Title = this.Resources.GetString (Resource.String.actionbar_agenda);
 			ActionBarManager.Instance.SetActionBarText (this.Title);
 
-			return p0.Inflate (Resource.Layout.fragment_agenda, p1, false);
+			return inflater.Inflate (Resource.Layout.fragment_agenda, container, false);
 		}
 
 		public override async void OnViewCreated (View view, Bundle savedInstanceState) {

@@ -26,7 +26,7 @@ namespace Descubra.Droid.Fragments
         private int _parisheId;
         private EateryDetail _eateryDetail;
 
-        public override View OnCreateView(LayoutInflater p0, ViewGroup p1, Bundle p2)
+        public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
             // The loading indicator stays on until OnViewCreated has fetched the detail and built
             // every view.
@@ -34,7 +34,7 @@ namespace Descubra.Droid.Fragments
             // Bundle.GetInt returns 0 when the key is absent, so a missing argument requests id 0.
             this._eateryId = this.Arguments.GetInt("EateryId");
             this._parisheId = this.Arguments.GetInt("ParisheId");
-            return p0.Inflate(Resource.Layout.eateryDetails, p1, false);
+            return inflater.Inflate(Resource.Layout.eateryDetails, container, false);
         }
 
         public override async void OnViewCreated(View view, Bundle savedInstanceState)

@@ -30,7 +30,7 @@ namespace Descubra.Droid.Fragments
         private EateryAdapter eateryAdapter;
         private RecyclerView.LayoutManager eateryLayoutManager;
 
-        public override View OnCreateView(LayoutInflater p0, ViewGroup p1, Bundle p2)
+        public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
             // Loading is shown here and hidden only after the list or the empty message is in
             // place.
@@ -38,7 +38,7 @@ namespace Descubra.Droid.Fragments
             this.Title = this.Resources.GetString(Resource.String.eateries);
             ActionBarManager.Instance.SetActionBarText(this.Title);
             this._parisheId = this.Arguments.GetInt("ParisheId");
-            return p0.Inflate(Resource.Layout.eateries, p1, false);
+            return inflater.Inflate(Resource.Layout.eateries, container, false);
         }
 
         public override async void OnViewCreated(View view, Bundle savedInstanceState)

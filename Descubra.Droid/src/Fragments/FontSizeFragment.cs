@@ -14,9 +14,9 @@ namespace Descubra.Droid.Fragments
 {
     public class FontSizeFragment : ExtFragment
     {
-         public override View OnCreateView(Android.Views.LayoutInflater p0, Android.Views.ViewGroup p1, Android.OS.Bundle p2)
+         public override View OnCreateView(Android.Views.LayoutInflater inflater, Android.Views.ViewGroup container, Android.OS.Bundle savedInstanceState)
         {
-            return p0.Inflate(Resource.Layout.fragment_fontsize, p1, false);
+            return inflater.Inflate(Resource.Layout.fragment_fontsize, container, false);
         }
 
         public override void OnViewCreated(View view, Bundle savedInstanceState)

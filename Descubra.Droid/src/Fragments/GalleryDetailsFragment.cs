@@ -46,7 +46,7 @@ namespace Descubra.Droid.Fragments
 		private LinearLayout _detailLinearLayout;
 		private LinearLayout _gridLinearLayout;
 		private IconsBarView _iconsBarView;
-		public override View OnCreateView(Android.Views.LayoutInflater p0, Android.Views.ViewGroup p1, Android.OS.Bundle p2)
+		public override View OnCreateView(Android.Views.LayoutInflater inflater, Android.Views.ViewGroup container, Android.OS.Bundle savedInstanceState)
 		{
 			// The loading indicator is cleared at the end of OnViewCreated, or when the screen is
 			// left while loading or a failure there is caught.
@@ -59,7 +59,7 @@ namespace Descubra.Droid.Fragments
 			// 0.
 			this._imageId = this.Arguments.GetInt ("ImageId");
 
-			return p0.Inflate (Resource.Layout.fragment_gallerydetails, p1, false);
+			return inflater.Inflate (Resource.Layout.fragment_gallerydetails, container, false);
 		}
 
 		/// <summary>

@@ -34,14 +34,14 @@ namespace Descubra.Droid.Fragments
         private HighlightsAdapter highlightsAdapter;
         private RecyclerView.LayoutManager highlightsLayoutManager;
 
-        public override View OnCreateView(Android.Views.LayoutInflater p0, Android.Views.ViewGroup p1, Android.OS.Bundle p2)
+        public override View OnCreateView(Android.Views.LayoutInflater inflater, Android.Views.ViewGroup container, Android.OS.Bundle savedInstanceState)
         {
             AndroidUtils.ShowLoading(true);
 
             Title = Resources.GetString(Resource.String.TitleDetaqueClick);
             ActionBarManager.Instance.SetActionBarText(Title);
 
-            return p0.Inflate(Resource.Layout.Highlights, p1, false);
+            return inflater.Inflate(Resource.Layout.Highlights, container, false);
         }
 
         public override async void OnViewCreated(Android.Views.View view, Android.OS.Bundle savedInstanceState)

@@ -25,7 +25,7 @@ namespace Descubra.Droid.Fragments
         private int _parisheId;
         private InnDetail InnDetail;
 
-        public override View OnCreateView(LayoutInflater p0, ViewGroup p1, Bundle p2)
+        public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
             // The loading indicator is hidden at the end of OnViewCreated, so it stays on until
             // the inn is loaded and every control is filled.
@@ -38,7 +38,7 @@ namespace Descubra.Droid.Fragments
             _innId = Arguments.GetInt("InnId");
             _parisheId = Arguments.GetInt("ParisheId");
 
-            return p0.Inflate(Resource.Layout.Screen_Inns_Details, p1,
+            return inflater.Inflate(Resource.Layout.Screen_Inns_Details, container,
                 false);
         }
 

@@ -29,7 +29,7 @@ namespace Descubra.Droid.Fragments
         private InnAdapter innAdapter;
         private RecyclerView.LayoutManager innLayoutManager;
 
-        public override View OnCreateView(LayoutInflater p0, ViewGroup p1, Bundle p2)
+        public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
             // Loading is shown here and hidden only after the list or the empty message is in
             // place.
@@ -37,7 +37,7 @@ namespace Descubra.Droid.Fragments
             this.Title = this.Resources.GetString(Resource.String.inns);
             ActionBarManager.Instance.SetActionBarText(this.Title);
             this._parisheId = this.Arguments.GetInt("ParisheId");
-            return p0.Inflate(Resource.Layout.eateries, p1, false);
+            return inflater.Inflate(Resource.Layout.eateries, container, false);
         }
 
         public override async void OnViewCreated(View view, Bundle savedInstanceState)

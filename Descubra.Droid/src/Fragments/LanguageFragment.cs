@@ -32,14 +32,14 @@ namespace Descubra.Droid.Fragments
         /// </summary>
         public int lastSpinnerIndex = -1;
 
-        public override View OnCreateView(LayoutInflater p0, ViewGroup p1, Bundle p2)
+        public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
             AndroidUtils.ShowLoading(true);
             Title = this.Resources.GetString(Resource.String.language_name);
 
             ActionBarManager.Instance.SetActionBarText(Title);
 
-            return p0.Inflate(Resource.Layout.fragment_language, p1, false);
+            return inflater.Inflate(Resource.Layout.fragment_language, container, false);
         }
 
         public override void OnViewCreated(View view, Android.OS.Bundle savedInstanceState)

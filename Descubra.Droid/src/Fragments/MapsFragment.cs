@@ -30,7 +30,7 @@ namespace Descubra.Droid.Fragments
         public static readonly int InstallGooglePlayServicesId = 1000;
         public bool IsFiltersOpen { get; set; }
 
-        public  override Android.Views.View OnCreateView(LayoutInflater p0, ViewGroup p1, Bundle p2)
+        public  override Android.Views.View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
             AndroidUtils.ShowLoading(true);
 
@@ -52,7 +52,7 @@ namespace Descubra.Droid.Fragments
                     };
             }
 
-            var view = p0.Inflate(Resource.Layout.MapsFragment, p1, false);
+            var view = inflater.Inflate(Resource.Layout.MapsFragment, container, false);
 
             var linearFilters = view.FindViewById<LinearLayout>(Resource.Id.linearFilters);
 

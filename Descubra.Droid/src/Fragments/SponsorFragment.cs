@@ -19,9 +19,9 @@ namespace Descubra.Droid.Fragments
     /// </summary>
     public class SponsorFragment : ExtFragment
     {
-        public override View OnCreateView(LayoutInflater p0, ViewGroup p1, Bundle p2)
+        public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
-            return p0.Inflate(Resource.Layout.sponsor, p1, false);
+            return inflater.Inflate(Resource.Layout.sponsor, container, false);
         }
 
         public override async void OnViewCreated(View view, Bundle savedInstanceState)
